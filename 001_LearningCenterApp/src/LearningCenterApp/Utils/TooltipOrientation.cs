@@ -1,0 +1,8 @@
+namespace LearningCenterApp.Utils
+{
+    public enum TooltipOrientation
+    {
+        Top,
+        Right
+    }
+}

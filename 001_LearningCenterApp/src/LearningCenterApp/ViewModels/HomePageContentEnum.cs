@@ -1,0 +1,12 @@
+namespace LearningCenterApp.ViewModels
+{
+    /// <summary>
+    /// The Home Page Content Enum
+    /// </summary>
+    public enum HomePageContentEnum
+    {
+        HomePage,
+        ArticlePage,
+        FeedbackPage,
+    }
+}

@@ -1,0 +1,12 @@
+namespace ALBEDEX.Plugin.AppService.Interface
+{
+    using ALBEDEX.Plugin.AppService.Features;
+
+    public class AppServicePluginApi : IAppServicePluginApi
+    {
+        public string GetCurrentSignInUser()
+        {
+            return SystemManagement.GetUserName();
+        }
+    }
+}

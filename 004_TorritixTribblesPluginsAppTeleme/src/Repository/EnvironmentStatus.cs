@@ -1,0 +1,9 @@
+namespace Torritix.Tribbles.Plugins.AppTelemetry.Repository
+{
+    public enum EnvironmentStatus
+    {
+        Production,
+        Development,
+        Test
+    }
+}

@@ -1,0 +1,7 @@
+namespace ALBEDEXPluginInterfaces.Constants
+{
+    class Constant
+    {
+        internal const string DefaultAppName = "Torritix Help & Support";
+    }
+}

@@ -1,0 +1,19 @@
+namespace Torritix.Tribbles.Plugins.ContentUpdate
+{
+    public enum UpdatingStatusEnum
+    {
+        NotStarted,
+
+        Downloading,
+
+        DownloadCompleted,
+
+        DownloadFailed,
+
+        Applying,
+
+        ApplyCompleted,
+
+        ApplyFailed
+    };
+}
