@@ -1,7 +1,7 @@
 using System;
 using System.Globalization;
 
-namespace LearningCenterApp.Utils
+namespace Torritix.Tribbles.Common
 {
     public static class StringUtil
     {

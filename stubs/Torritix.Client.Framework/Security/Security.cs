@@ -1,0 +1,87 @@
+/*
+ * Stand-in for the maker's agent framework (Torritix.Client.Framework.Security and .Security.Client):
+ * the client-authentication markers and the client side of the agent's WCF capabilities.
+ *
+ * Not done here: the maker's framework lets only clients signed by the maker call a contract marked
+ * [AuthenticationRequired] (Authenticode signer of the calling program). These builds are unsigned
+ * and Mono has no Authenticode, so there is nothing to check: every caller is accepted. The
+ * exception types exist for the callers that catch them; ClientAgentFactory throws
+ * AppAuthenticationTimoutException when it cannot set up the connection.
+ */
+using System;
+using System.ServiceModel;
+using System.ServiceModel.Channels;
+
+namespace Torritix.Client.Framework.Security
+{
+    [AttributeUsage(AttributeTargets.Interface)]
+    public sealed class AuthenticationRequiredAttribute : Attribute
+    {
+    }
+
+    public class AppAuthenticationException : Exception
+    {
+        public AppAuthenticationException(string message, Exception innerException)
+            : base(message, innerException)
+        {
+        }
+    }
+}
+
+namespace Torritix.Client.Framework.Security.Client
+{
+    public class AppAuthenticationTimoutException : AppAuthenticationException
+    {
+        public AppAuthenticationTimoutException(string message, Exception innerException)
+            : base(message, innerException)
+        {
+        }
+    }
+
+    /// <summary>
+    /// Connects to an agent capability at its net.pipe address (carried as PipeLoopback describes).
+    /// The channel is not opened here; it opens on its first call.
+    /// </summary>
+    public class ClientAgentFactory<T>
+    {
+        private readonly ChannelFactory<T> factory;
+        private readonly string endpointUri;
+
+        public ClientAgentFactory(string endpointUri)
+            : this(endpointUri, null, null)
+        {
+        }
+
+        /// <param name="callback">The callback object of a duplex contract, or null.</param>
+        /// <param name="binding">A binding for the address as written, or null for the agent's transport.</param>
+        public ClientAgentFactory(string endpointUri, InstanceContext callback, Binding binding)
+        {
+            this.endpointUri = endpointUri;
+            try
+            {
+                var address = new EndpointAddress(binding == null ? PipeLoopback.ToLoopback(endpointUri) : new Uri(endpointUri));
+                binding = binding ?? PipeLoopback.CreateBinding();
+                factory = callback == null
+                    ? new ChannelFactory<T>(binding, address)
+                    : new DuplexChannelFactory<T>(callback, binding, address);
+                PipeLoopback.PrepareContract(factory.Endpoint.Contract);
+            }
+            catch (Exception ex)
+            {
+                throw new AppAuthenticationTimoutException($"Cannot connect to {endpointUri}: {ex.Message}", ex);
+            }
+        }
+
+        public T CreateChannel()
+        {
+            try
+            {
+                return factory.CreateChannel();
+            }
+            catch (Exception ex)
+            {
+                throw new AppAuthenticationTimoutException($"Cannot connect to {endpointUri}: {ex.Message}", ex);
+            }
+        }
+    }
+}
