@@ -22,7 +22,7 @@ namespace Torritix.Tribbles.Plugins.ContentUpdate.Repositories
         {
             if (UpdateRepo != null)
             {
-                while (UpdateRepo.UpdateStatus == UpdatingStatusEnum.ApplyingPatch)
+                while (UpdateRepo.UpdateStatus == UpdatingStatusEnum.Applying)
                 {
                     Thread.Sleep(500);
                 }

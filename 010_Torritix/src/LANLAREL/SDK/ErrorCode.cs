@@ -18,4 +18,17 @@ namespace LANLAREL.SDK
         {
         }
     }
+
+    public class NotificationException : Exception
+    {
+        public NotificationException(string message)
+            : base(message)
+        {
+        }
+
+        public NotificationException(string message, Exception innerException)
+            : base(message, innerException)
+        {
+        }
+    }
 }

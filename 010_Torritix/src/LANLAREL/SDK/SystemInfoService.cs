@@ -148,3 +148,8 @@ namespace LANLAREL.SDK
         }
     }
 }
+
+// Imported above; nothing from it is used.
+namespace Torritix.MeldeTec.Common.Client
+{
+}

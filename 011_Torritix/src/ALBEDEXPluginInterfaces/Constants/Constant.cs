@@ -1,4 +1,4 @@
-namespace ALBEDEXPluginInterfaces.Constants
+namespace ALBEDEX.Plugin.Interface.Constants
 {
     class Constant
     {

@@ -48,3 +48,8 @@ namespace ALBEDEX.Plugin.Interface
         }
     }
 }
+
+// Imported above; nothing from it is used.
+namespace Core.Extensions.Helper
+{
+}

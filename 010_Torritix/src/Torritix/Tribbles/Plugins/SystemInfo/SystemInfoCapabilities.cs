@@ -20,13 +20,16 @@ namespace Torritix.Tribbles.Plugins.SystemInfo
         FileBackedVirtual = 15,
         StorageSpaces = 16,
         NVME = 17,
-        MicrosoftReserved = 18
+        MicrosoftReserved = 18,
+        SSD
     }
     public enum FormFactor
     {
         Error,
         Desktop,
         Laptop,
-        Tablet
+        Tablet,
+        NoteBook,
+        Convertible
     }
 }

@@ -14,6 +14,11 @@ namespace Torritix.Tribbles.Plugins.ContentUpdate
 
         ApplyCompleted,
 
-        ApplyFailed
+        ApplyFailed,
+        Idle,
+        Downloaded,
+        Failed,
+        RollingBack,
+        ReadyToLaunch
     };
 }

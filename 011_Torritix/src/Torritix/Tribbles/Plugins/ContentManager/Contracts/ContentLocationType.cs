@@ -5,6 +5,7 @@ namespace Torritix.Tribbles.Plugins.ContentManager.Contracts
         //本地位置
         Local,
         //远端位置
-        Remote
+        Remote,
+        Url
     }
 }
