@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Torritix.Client.Framework;
 using Torritix.Tribbles.Common.Logging;
 
-using Core.Extensions;
 
 using Client = Torritix.Tribbles.Plugins.SystemInfo.Repository.SystemQueryHelper;
 

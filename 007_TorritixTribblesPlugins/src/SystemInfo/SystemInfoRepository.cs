@@ -3,10 +3,10 @@ using System.Collections.Generic;
 using System.Globalization;
 using Torritix.Client.Framework;
 using Torritix.Tribbles.Plugins.SystemInfo.Repository;
-using Client = Torritix.Tribbles.Plugins.SystemInfo.Repository.SystemQueryHelper;
 
 namespace Torritix.Tribbles.Plugins.SystemInfo
 {
+    using Client = Torritix.Tribbles.Plugins.SystemInfo.Repository.SystemQueryHelper;
     /// <summary>
     /// SystemInfoRepository definitions
     /// </summary>

@@ -764,12 +764,12 @@ namespace Torritix.Tribbles.Plugins.SystemInfo.Repository {
             string mediaTypeOfC = string.Empty;
             var volumeInfos = SystemQueryHelper.GetStorageInfo;
             if(volumeInfos != null) {
-                volumeInfos.ForEach(d => {
+                foreach(var d in volumeInfos) {
                     if(d.PartitionList.Exists(e => e.Drive.ToUpper() == "C:")) {
                         mediaTypeOfC = d.MediaType;
-                        return;
+                        break;
                     }
-                });
+                }
             }
 
             return mediaTypeOfC;

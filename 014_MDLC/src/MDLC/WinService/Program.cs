@@ -257,7 +257,7 @@ namespace MDLC.WinService
 
                     logger.Debug("Dev Config is being applied.");
 
-                    ResetConfigMechanism();
+                    ResetConfigMechanism(configFile);
 
                     return;
                 }
@@ -270,7 +270,7 @@ namespace MDLC.WinService
 
                     logger.Debug("Applo Config is being applied.");
 
-                    ResetConfigMechanism();
+                    ResetConfigMechanism(configFile);
 
                     return;
                 }
@@ -292,8 +292,8 @@ namespace MDLC.WinService
         {
             try
             {
-                // The default path is the running executable's path with ".Config" appended.
-                var defaultCfg = System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName + ".Config";
+                // The default path is the running program's own config file.
+                var defaultCfg = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile;
                 // The file is rewritten from the embedded App_Default resource when it is missing
                 // or fails verification; APP_CONFIG_FILE is not set here.
                 if (!File.Exists(defaultCfg) || !VerifyFile(defaultCfg))
@@ -323,7 +323,7 @@ namespace MDLC.WinService
             return false;
         }
 
-        private static void ResetConfigMechanism()
+        private static void ResetConfigMechanism(string configFile)
         {
             // Resets private ConfigurationManager fields by reflection so that the next settings
             // read loads the file named by APP_CONFIG_FILE. It sets the init state back to 0,
@@ -331,6 +331,17 @@ namespace MDLC.WinService
             // is absent, GetField returns null and the call throws, and the caller's catch then
             // falls back to the default config.
             var bindFlags = BindingFlags.NonPublic | BindingFlags.Static;
+
+            if (Type.GetType("Mono.Runtime") != null)
+            {
+                // Mono reads the file named by the domain's setup rather than APP_CONFIG_FILE, and
+                // caches the loaded config in configSystem.
+                var setup = (AppDomainSetup)typeof(AppDomain).GetProperty("SetupInformationNoCopy", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(AppDomain.CurrentDomain);
+                setup.ConfigurationFile = configFile;
+                var configSystem = typeof(ConfigurationManager).GetField("configSystem", bindFlags);
+                configSystem.SetValue(null, Activator.CreateInstance(configSystem.GetValue(null).GetType(), true));
+                return;
+            }
 
             typeof(ConfigurationManager)
                 .GetField("s_initState", bindFlags)
