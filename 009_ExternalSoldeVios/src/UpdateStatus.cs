@@ -45,7 +45,8 @@ namespace ExternalSoldeVios
     {
         Enabled,
         Disabled,
-        Unknown
+        Unknown,
+        NotSupported, Success, Enable, Disable
     }
 
     public enum AppState
@@ -60,6 +61,7 @@ namespace ExternalSoldeVios
         Installing,
         UpdatesComplete,
         InstallingBios,
-        Unknown
+        Unknown,
+        ServiceUnavaialabe
     }
 }

@@ -257,9 +257,9 @@ namespace LearningCenterApp.Controls
                         // When the main window's language combo box has the matching display item
                         // selected, the page gets "ZH-CN". Otherwise it gets the current UI
                         // culture name.
-                        if ((((MainwindowReplacement)Application.Current.MainWindow.FindName("mainwindowReplacement"))!=null && 
-                            ((MainwindowReplacement)Application.Current.MainWindow.FindName("mainwindowReplacement")).language_combobox!=null) &&
-                            ((System.Windows.Controls.ComboBox)((MainwindowReplacement)Application.Current.MainWindow.FindName("mainwindowReplacement")).language_combobox).SelectedItem != null && ((LANLARELCultural)((MainwindowReplacement)Application.Current.MainWindow.FindName("mainwindowReplacement")).language_combobox.SelectedItem).CultureDisplay.Equals("译文"))
+                        if ((((MainwindowReplacement)Application.Current.MainWindow.FindName("mainWindow"))!=null && 
+                            ((MainwindowReplacement)Application.Current.MainWindow.FindName("mainWindow")).language_combobox!=null) &&
+                            ((System.Windows.Controls.ComboBox)((MainwindowReplacement)Application.Current.MainWindow.FindName("mainWindow")).language_combobox).SelectedItem != null && ((LANLARELCultural)((MainwindowReplacement)Application.Current.MainWindow.FindName("mainWindow")).language_combobox.SelectedItem).CultureDisplay.Equals("译文"))
                           windowObject.parent.invokeMethodbyName("setlanguage", "ZH-CN"); // Pseudo-loc content
                         else
                         windowObject.parent.invokeMethodbyName("setlanguage", CultureInfo.CurrentUICulture.ToString()); // Pseudo-loc content

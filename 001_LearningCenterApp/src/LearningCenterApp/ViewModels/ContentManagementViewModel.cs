@@ -22,6 +22,7 @@ namespace LearningCenterApp.ViewModels
     using LearningCenterApp.Controls;
     using LearningCenterApp.Properties;
     using LearningCenterApp.Utils;
+    using Utils = global::LearningCenterApp.Utils;
     using LearningCenterApp.Utils.Log;
 
     #endregion

@@ -24,6 +24,7 @@ namespace LearningCenterApp.ViewModels
     using global::LearningCenterApp.Models;
     using global::LearningCenterApp.Properties;
     using global::LearningCenterApp.Utils;
+    using Utils = global::LearningCenterApp.Utils;
     using global::LearningCenterApp.Utils.Log;
 
     /// <summary>
