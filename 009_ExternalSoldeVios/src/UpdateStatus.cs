@@ -46,7 +46,7 @@ namespace ExternalSoldeVios
         Enabled,
         Disabled,
         Unknown,
-        NotSupported, Success, Enable, Disable
+        NotSupported, Success
     }
 
     public enum AppState

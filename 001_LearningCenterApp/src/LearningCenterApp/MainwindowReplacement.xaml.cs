@@ -728,6 +728,8 @@ namespace LearningCenterApp
             this.Deactivated += MainwindowReplacement_Deactivated;
             this.DataContext = mainVm;
             this.InitializeComponent();
+            // A second launch finds this window by its title (App.Main, FindWindow).
+            this.Title = Properties.Resources.Lbl_MainWindowTitle;
             InitWindowContextStyle();
             SetServiceCodeInfoWidth();
             this.Loaded += MainwindowReplacement_Loaded;
@@ -856,7 +858,7 @@ namespace LearningCenterApp
         {
             if (args != null && args.Length > 1)
             {
-                string cmd = args[0];
+                string cmd = args[0].ToLower();
                 if (cmd == "/content" || cmd == "/c")
                 {
                     string id = args[1];

@@ -52,6 +52,16 @@ namespace LearningCenterApp.Controls
         public ContentManagmentControl()
         {
             InitializeComponent();
+            // TextBlock.Inlines cannot be bound: copy the view model's SupportAssist prompt in.
+            DataContextChanged += (s, e) =>
+            {
+                if (e.NewValue is ContentManagementViewModel vm)
+                    vm.SupportAssistAppPromtInfo.CollectionChanged += (c, a) =>
+                    {
+                        SupportAssistPromptTxt.Inlines.Clear();
+                        SupportAssistPromptTxt.Inlines.AddRange(vm.SupportAssistAppPromtInfo.ToList());
+                    };
+            };
             System.Windows.EventManager.RegisterClassHandler(typeof(System.Windows.Window), PreviewKeyDownEvent, new System.Windows.Input.KeyEventHandler(OnPreviewKeyDown)); 
             // Navigating to about:blank gives the browser a document before any article is chosen.
             InitWebBrowser();

@@ -29,6 +29,14 @@ namespace LearningCenterApp.Controls
             this.textSearch.MoveFocus(new TraversalRequest(FocusNavigationDirection.Up));
         }
 
+        /// <summary>
+        /// Searches as the user types (SearchViewModel.SearchCommand wants the text).
+        /// </summary>
+        private void TextSearch_TextChanged(object sender, TextChangedEventArgs e)
+        {
+            ((LearningCenterApp.ViewModels.SearchViewModel)this.DataContext).SearchCommand.Execute(this.textSearch.Text);
+        }
+
         private void PopupContent_Opened(object sender, EventArgs e)
         {
             Tryblock.Run(() =>

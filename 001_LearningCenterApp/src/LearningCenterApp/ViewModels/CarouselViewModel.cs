@@ -54,7 +54,16 @@ namespace LearningCenterApp.ViewModels
             {
                 this.carouselIndex = value;
                 this.OnPropertyChanged("CarouselIndex");
+                this.OnPropertyChanged("CurrentArticle");
             }
+        }
+
+        /// <summary>
+        /// Gets the article the carousel shows now (its image buttons show it).
+        /// </summary>
+        public ActionArticle CurrentArticle
+        {
+            get { return this.ActionCategories.Count > 0 ? this.ActionCategories[this.carouselIndex] : null; }
         }
 
         /// <summary>

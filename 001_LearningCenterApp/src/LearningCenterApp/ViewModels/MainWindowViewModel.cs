@@ -175,6 +175,12 @@ namespace LearningCenterApp.ViewModels
                     this.feedbackPage = new FeedbackViewModel(this.deviceInfoVm, this.Model);
                     this.feedbackPage.UpdateHomePageContentAction = this.setPages;
                     this.OnWarrantyUINotification = new EventHandler(this.WarrantyNotifyUI);
+
+                    // Not installed: the prompt offers "Install". Installed: check its status every 5 s.
+                    if (this.IsDUInstalled())
+                    {
+                        this.updateTimer = new Timer(p => Tryblock.Run(this.CheckForTorritixUpdate, LogManager.Logger), null, 5 * 1000, Timeout.Infinite);
+                    }
                 },
                 LogManager.Logger,
                 (ex) => { LogManager.Logger.Error(ex); });
@@ -963,6 +969,7 @@ namespace LearningCenterApp.ViewModels
         protected override void FreeManagedResources()
         {
             this.CarouselCurrentArticles.Dispose();
+            this.updateTimer?.Dispose();
         }
 
         /// <summary>
@@ -975,7 +982,7 @@ namespace LearningCenterApp.ViewModels
                 {
                     string duEnabled = string.Empty;
                     duEnabled = TorritixUpdateUtil.TorritixUpdateEnalbed.ToString();
-                    if (duEnabled == Status.Enable.ToString())
+                    if (duEnabled == Status.Enabled.ToString())
                     {
                         this.TorritixUpdatePromptGridVisibility = Visibility.Hidden;
                     }
@@ -984,7 +991,7 @@ namespace LearningCenterApp.ViewModels
                         // Hide the prompt if the installed version can't report its status
                         this.TorritixUpdatePromptGridVisibility = Visibility.Hidden;
                     }
-                    else if (duEnabled == Status.Disable.ToString())
+                    else if (duEnabled == Status.Disabled.ToString())
                     {
                         this.torritixUpdatePromptButtonContent = Resources.Btn_Enable;
                         this.torritixUpdatePromptInformationContent = Resources.Lbl_TorritixUpdateNoEnalbeContent;
