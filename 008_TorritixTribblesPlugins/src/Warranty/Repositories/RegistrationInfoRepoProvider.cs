@@ -48,7 +48,7 @@ namespace Torritix.Tribbles.Plugins.Warranty.Repositories
 
             string fileRelativePath = @"" + @"AppData\" + @"Local\" + @"Aviata\" + @"PowerRegister\" + @"Torritix\" + @"DEL1.aus";
 
-            string configFilePath = Path.Combine(winFolder, fileRelativePath);
+            string configFilePath = Path.Combine(winFolder, fileRelativePath.Replace('\\', Path.DirectorySeparatorChar));
 
             if (File.Exists(configFilePath))
             {
