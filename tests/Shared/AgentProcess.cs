@@ -10,24 +10,28 @@ using Xunit;
 
 namespace Tests.Shared
 {
-    // Starts MDLCSvc.exe as the README does (mono-service, from its folder) on a copy of the build output, and stops it
-    // with SIGTERM as the service manager does. The registry is the test run's (MONO_REGISTRY_PATH, inherited).
+    // Starts MDLCSvc.exe (or another agent exe of the build, with its log) as the README does (mono-service, from its
+    // folder) on a copy of the build output, and stops it with SIGTERM as the service manager does. The registry is the
+    // test run's (MONO_REGISTRY_PATH, inherited).
     public sealed class AgentProcess : IDisposable
     {
         public static readonly string RepoRoot = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(AgentProcess).Assembly.Location), "..", "..", "..", ".."));
         public static readonly string LogPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Torritix", "Torritix Help & Support", "Logs", "MDLCSvc.log");
 
         public readonly string Folder = Path.Combine(Path.GetTempPath(), "mdlcsvc-" + Guid.NewGuid().ToString("N"));
+        readonly string exe, logPath;
         readonly long logStart;
         Process process;
 
-        public AgentProcess(Action<string> prepare = null)
+        public AgentProcess(Action<string> prepare = null, string exe = "MDLCSvc.exe", string logPath = null)
         {
+            this.exe = exe;
+            this.logPath = logPath ?? LogPath;
             Directory.CreateDirectory(Folder);
             foreach (string file in Directory.GetFiles(Path.Combine(RepoRoot, "out")))
                 File.Copy(file, Path.Combine(Folder, Path.GetFileName(file)));
             prepare?.Invoke(Folder);
-            logStart = File.Exists(LogPath) ? new FileInfo(LogPath).Length : 0;
+            logStart = File.Exists(this.logPath) ? new FileInfo(this.logPath).Length : 0;
         }
 
         public static void SetOobe(bool complete)
@@ -38,7 +42,7 @@ namespace Tests.Shared
 
         public AgentProcess Start(IDictionary<string, string> environment = null)
         {
-            var psi = new ProcessStartInfo("mono-service", "--no-daemon -l:service.lock MDLCSvc.exe") { WorkingDirectory = Folder, UseShellExecute = false };
+            var psi = new ProcessStartInfo("mono-service", "--no-daemon -l:service.lock " + exe) { WorkingDirectory = Folder, UseShellExecute = false };
             psi.EnvironmentVariables["MONO_IOMAP"] = "all";
             psi.EnvironmentVariables["WMI_MACHINE_FILE"] = Path.Combine(RepoRoot, "stubs", "System.Management", "machine.xml");
             foreach (var pair in environment ?? new Dictionary<string, string>())
@@ -52,8 +56,8 @@ namespace Tests.Shared
         {
             get
             {
-                if (!File.Exists(LogPath)) return "";
-                using (var stream = new FileStream(LogPath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+                if (!File.Exists(logPath)) return "";
+                using (var stream = new FileStream(logPath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                 using (var reader = new StreamReader(stream))
                 {
                     stream.Seek(logStart, SeekOrigin.Begin);

@@ -1,0 +1,161 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Web;
+using System.Xml.Linq;
+using Tests.Shared;
+using Xunit;
+using Xunit.Abstractions;
+using Xunit.Sdk;
+
+namespace Telemetry.Tests
+{
+    /// <summary>
+    /// Sets up what the service's start command needs (see the README): the telemetry server stand-in as the system
+    /// proxy (http_proxy), the test CA that issued its certificate in Mono's user certificate store (cert-sync --user,
+    /// here under a scratch XDG_CONFIG_HOME), a user UI language (LANG); then runs MDLCSvc.exe under mono-service.
+    /// </summary>
+    public sealed class AgentFixture : IDisposable
+    {
+        public const string ApiKey = "TestApiKey", SecretKey = "TestSecretKey";
+        private readonly string work = Path.Combine(Path.GetTempPath(), "Telemetry.Tests." + Guid.NewGuid().ToString("N"));
+        private readonly Process server;
+        private readonly Dictionary<string, string> environment;
+
+        public AgentFixture()
+        {
+            string here = Path.GetDirectoryName(typeof(AgentFixture).Assembly.Location);
+            string config = Path.Combine(work, "config");
+            Run("bash", $"\"{Path.Combine(here, "make-certs.sh")}\" \"{ServerFolder}\"", config);
+            Run("cert-sync", $"--user --quiet \"{Path.Combine(ServerFolder, "ca.crt")}\"", config);
+            // The server knows the tests' key pair and the placeholder pair of the plugin's settings.
+            File.WriteAllLines(Path.Combine(ServerFolder, "keys.txt"), new[] { ApiKey + " " + SecretKey, "YOUR_API_KEY YOUR_SECRET_KEY" });
+
+            server = Process.Start(new ProcessStartInfo("mono", $"\"{Path.Combine(here, "TelemetryServer.exe")}\" \"{ServerFolder}\"")
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true
+            });
+            environment = new Dictionary<string, string>
+            {
+                { "http_proxy", "http://127.0.0.1:" + server.StandardOutput.ReadLine().Split(':').Last() },
+                { "XDG_CONFIG_HOME", config },
+                { "LANG", "en_US.UTF-8" }
+            };
+
+            // The machine that the WMI stand-in describes to the service (AgentProcess).
+            XDocument machine = XDocument.Load(Path.Combine(AgentProcess.RepoRoot, "stubs", "System.Management", "machine.xml"));
+            User = machine.Descendants("UserName").First().Value;
+            ServiceTag = machine.Descendants("class").First(c => (string)c.Attribute("name") == "Win32_BIOS").Element("instance").Element("SerialNumber").Value;
+            AgentProcess.SetOobe(true);
+            File.Delete(BufferFile);
+            try
+            {
+                StartAgent();
+            }
+            catch
+            {
+                server.Kill();
+                throw;
+            }
+        }
+
+        public static string User { get; private set; }
+
+        public static string ServiceTag { get; private set; }
+
+        public string ServerFolder => Path.Combine(work, "server");
+
+        /// <summary>Where the AppTelemetry plugin keeps unsent events between runs (%ProgramData%\Torritix\&lt;service&gt;).</summary>
+        public static string BufferFile => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData),
+            "Torritix", "Torritix Help & Support", "aptvent.dat");
+
+        public AgentProcess Agent { get; private set; }
+
+        public void StartAgent()
+        {
+            Agent = new AgentProcess().Start(environment);
+            Agent.WaitForLog("Agent started with");
+        }
+
+        /// <summary>Makes the server answer every request with this status, or as the server does when null.</summary>
+        public void Fail(int? status)
+        {
+            string file = Path.Combine(ServerFolder, "status");
+            if (status == null)
+                File.Delete(file);
+            else
+                File.WriteAllText(file, status.ToString());
+        }
+
+        /// <summary>The requests the server got, oldest first, once they satisfy the condition (at most 20 s).</summary>
+        public List<ServerEvent> WaitFor(Func<List<ServerEvent>, bool> condition)
+        {
+            string log = Path.Combine(ServerFolder, "events.log");
+            for (DateTime end = DateTime.Now.AddSeconds(20); ; Thread.Sleep(100))
+            {
+                var events = File.Exists(log) ? File.ReadAllLines(log).Select(l => new ServerEvent(l)).ToList() : new List<ServerEvent>();
+                if (condition(events))
+                    return events;
+                if (DateTime.Now > end)
+                    throw new TimeoutException("The server got: " + string.Join(" | ", events));
+            }
+        }
+
+        public void Dispose()
+        {
+            Agent.Dispose();
+            server.Kill();
+            File.Delete(BufferFile);
+            Directory.Delete(work, true);
+        }
+
+        private static void Run(string program, string arguments, string configHome)
+        {
+            var start = new ProcessStartInfo(program, arguments) { UseShellExecute = false };
+            start.EnvironmentVariables["XDG_CONFIG_HOME"] = configHome;
+            using (Process process = Process.Start(start))
+            {
+                process.WaitForExit();
+                Assert.Equal(0, process.ExitCode);
+            }
+        }
+    }
+
+    /// <summary>One line of the server's events.log: status, API key header, device info header, path and query.</summary>
+    public sealed class ServerEvent
+    {
+        private readonly string line;
+
+        public ServerEvent(string line)
+        {
+            this.line = line;
+            string[] parts = line.Split('\t');
+            Status = int.Parse(parts[0]);
+            ApiKey = parts[1];
+            DeviceInfo = parts[2];
+            Query = HttpUtility.ParseQueryString(parts[3].Split('?').Last());
+        }
+
+        public int Status { get; }
+        public string ApiKey { get; }
+        public string DeviceInfo { get; }
+        public NameValueCollection Query { get; }
+        public string this[string field] => Query[field];
+
+        public override string ToString() => line;
+    }
+
+    /// <summary>Runs the tests of a class in the order they are written (the frequency limit, once hit, holds for the process).</summary>
+    public sealed class DeclarationOrder : ITestCaseOrderer
+    {
+        public IEnumerable<T> OrderTestCases<T>(IEnumerable<T> testCases) where T : ITestCase
+        {
+            return testCases.OrderBy(t => ((IReflectionMethodInfo)t.TestMethod.Method).MethodInfo.MetadataToken);
+        }
+    }
+}
