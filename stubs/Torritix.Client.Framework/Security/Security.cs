@@ -40,7 +40,7 @@ namespace Torritix.Client.Framework.Security.Client
 
     /// <summary>
     /// Connects to an agent capability at its net.pipe address (carried as PipeLoopback describes).
-    /// The channel is not opened here; it opens on its first call.
+    /// CreateChannel opens the channel, so an agent that does not answer surfaces there, as the callers expect.
     /// </summary>
     public class ClientAgentFactory<T>
     {
@@ -76,7 +76,9 @@ namespace Torritix.Client.Framework.Security.Client
         {
             try
             {
-                return factory.CreateChannel();
+                T channel = factory.CreateChannel();
+                ((ICommunicationObject)channel).Open();
+                return channel;
             }
             catch (Exception ex)
             {
