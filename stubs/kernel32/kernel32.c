@@ -1,4 +1,4 @@
-/* Stands for the Windows kernel32 region calls (GetUserGeoID, GetGeoInfoW, GetUserDefaultLCID) on this machine.
+/* Stands for the Windows kernel32 region calls (GetUserGeoID, GetGeoInfoW, GetUserDefaultLCID, GetUserDefaultUILanguage) on this machine.
    Mono sends DllImport("kernel32.dll") into its own process (/etc/mono/config maps it to __Internal), where these do
    not exist. The caller's <assembly>.dll.config (stubs/kernel32/kernel32.dll.config) maps kernel32.dll to this
    library, libkernel32.so, which stubs/System.Management/System.Management.csproj builds with cc and copies beside
@@ -132,6 +132,12 @@ int GetUserGeoID(int geoClass)
 uint32_t GetUserDefaultLCID(void)
 {
     return (uint32_t)number("user", "lcid", 0);
+}
+
+/* The user's UI language: the user's locale id. */
+uint16_t GetUserDefaultUILanguage(void)
+{
+    return (uint16_t)number("user", "lcid", 0);
 }
 
 /* The friendly name of a geo id, in the one language the description gives (langId is not used).

@@ -3,6 +3,8 @@ using Torritix.Tribbles.ContentUpdate.Common;
 
 namespace Torritix.Tribbles.Plugins.ContentUpdate.Repositories
 {
+    using Constants = Torritix.Tribbles.ContentUpdate.Common.Constants;
+
     class ContentServerStatusDetector : IContentServerStatus
     {
         private const string MaintenanceFileName = "UnderMaintenance.txt";

@@ -108,11 +108,10 @@ namespace Torritix.Tribbles.Plugins.ContentUpdate.Repositories
         /// </summary>
         private void RestoreAffectedFiles()
         {
-            while (AffectedFileQueue.Count > 0)
+            // Newest first, so that a copy this run created is deleted before the backup of the
+            // file it replaced is renamed back to its normal name.
+            foreach (var path in AffectedFileQueue.Reverse())
             {
-                var path = AffectedFileQueue.Dequeue();
-                // Drains the queue in insertion order: backup-named entries are renamed to their
-                // normal name, and any other entry, being a copy this run created, is deleted.
                 if (Constants.IsTempFileName(path))
                 {
                     Constants.GetNormalFileNameBack(path);
@@ -123,6 +122,7 @@ namespace Torritix.Tribbles.Plugins.ContentUpdate.Repositories
                     File.Delete(path);
                 }
             }
+            AffectedFileQueue.Clear();
         }
 
         /// <summary>
@@ -687,7 +687,7 @@ namespace Torritix.Tribbles.Plugins.ContentUpdate.Repositories
             {
                 var actualDownloadList = GetDownloadList(Constants.PackageManifestPath, downloadPath);
                 DownloadList.AddRange(actualDownloadList);
-                downloadingStatus = UpdatingStatusEnum.Downloading;
+                downloadingStatus = DownloadList.Count > 0 ? UpdatingStatusEnum.Downloading : UpdatingStatusEnum.Idle;
 
                 // Each entity gets its own WebClient; no new clients are started once a completion
                 // handler has marked the run Failed.

@@ -85,11 +85,11 @@ namespace Torritix.Tribbles.Plugins.ContentManager
                 return;
             }
 
-            string[] strArray = summaryInfo.SystemModel.Split(new char[] { ' ', '-' });
+            string[] strArray = (summaryInfo.SystemModel ?? string.Empty).Split(new char[] { ' ', '-' });
             if (strArray != null && strArray.Length != 0)
             {
-                string lob = strArray.First<string>(p => !"Torritix".Equals(p, StringComparison.OrdinalIgnoreCase) && !"system".Equals(p, StringComparison.OrdinalIgnoreCase));
-                string modelNumber = strArray.Last<string>(p => !"vPro".Equals(p, StringComparison.OrdinalIgnoreCase));
+                string lob = strArray.FirstOrDefault<string>(p => !"Torritix".Equals(p, StringComparison.OrdinalIgnoreCase) && !"system".Equals(p, StringComparison.OrdinalIgnoreCase));
+                string modelNumber = strArray.LastOrDefault<string>(p => !"vPro".Equals(p, StringComparison.OrdinalIgnoreCase));
                 FormFactor formFactor = summaryInfo.FormFactor;
                 PluginContext.LOB = lob;
                 PluginContext.ModelNumber = modelNumber;

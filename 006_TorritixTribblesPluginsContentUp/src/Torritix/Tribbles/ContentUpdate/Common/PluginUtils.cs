@@ -228,14 +228,14 @@ namespace Torritix.Tribbles.ContentUpdate.Common
         {
             string relativePath = GetRelativePath(packageFolder, baseFolder);
 
-            return Path.Combine(packageFolder, relativePath.Replace('\\', '-') + ".zip");
+            return Path.Combine(packageFolder, relativePath.Replace(Path.DirectorySeparatorChar, '-') + ".zip");
         }
 
         public static string GetPackageManifest(string packageFolder, string baseFolder)
         {
             string relativePath = GetRelativePath(packageFolder, baseFolder);
 
-            return Path.Combine(packageFolder, relativePath.Replace('\\', '-') + ".xml");
+            return Path.Combine(packageFolder, relativePath.Replace(Path.DirectorySeparatorChar, '-') + ".xml");
         }
 
         public static string GetPackagesManifest(string baseFolder)

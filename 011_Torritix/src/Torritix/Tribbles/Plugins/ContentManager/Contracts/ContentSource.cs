@@ -5,6 +5,7 @@ namespace Torritix.Tribbles.Plugins.ContentManager.Contracts
     [DataContract]
     public class ContentSource
     {
+        [DataMember]
         public string ContentPath
         {
             get;

@@ -1,0 +1,9 @@
+using Torritix.Tribbles.Plugins.ContentManager.Contracts;
+
+namespace Torritix.Tribbles.Plugins.ContentManager.Repositories
+{
+    internal interface ICategoryConfigurationLoader
+    {
+        CategoryConfig LoadCategoryList();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Torritix.Tribbles.ContentUpdate.Common
+{
+    public interface IContentServerStatus
+    {
+        bool IsUnderMaintenance { get; }
+    }
+}
