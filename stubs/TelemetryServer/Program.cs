@@ -9,10 +9,14 @@
 //   401  unknown key or wrong hmac;   400  no eventTypeName, ts or hmac;   404  another path;
 //   the status code written in <folder>/status, while that file exists (how a test makes the server fail).
 // Every request is appended to <folder>/events.log: status, API key, device info, path and query (tab-separated).
+// It also stands for the cloud config server https://cloudappconfig.blob.core.windows.net of the Apollo plugin (002),
+// the same way (CONNECT for that name too; not logged): GET <path> answers the file <folder>/cloud/<path> with its
+// Last-Modified date, 304 when If-Modified-Since is not older than that date, 404 when there is no such file.
 // Usage: mono TelemetryServer.exe <folder> [port]   (prints "Listening on 127.0.0.1:<port>"; port 0 = any free one)
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -27,7 +31,8 @@ using System.Web;
 
 static class TelemetryServer
 {
-    static readonly string[] Hosts = { "telemetry.example", "telemetry-test.example", "telemetry-dev.example" };
+    const string CloudHost = "cloudappconfig.blob.core.windows.net";
+    static readonly string[] Hosts = { "telemetry.example", "telemetry-test.example", "telemetry-dev.example", CloudHost };
     static readonly object logLock = new object();
     static string folder;
     static X509Certificate2 certificate;
@@ -67,6 +72,11 @@ static class TelemetryServer
                     tls.AuthenticateAsServer(certificate, false, SslProtocols.Tls12, false);
                     string target = ReadLine(tls).Split(' ')[1];
                     Dictionary<string, string> headers = ReadHeaders(tls);
+                    if (host.Equals(CloudHost, StringComparison.OrdinalIgnoreCase))
+                    {
+                        ServeFile(tls, target, headers);
+                        return;
+                    }
                     int status = Answer(target, headers);
                     lock (logLock)
                     {
@@ -99,6 +109,28 @@ static class TelemetryServer
         string secret = File.ReadAllLines(Path.Combine(folder, "keys.txt"))
             .Select(l => l.Split(new[] { ' ' }, 2)).Where(p => p.Length == 2 && p[0] == apiKey).Select(p => p[1]).FirstOrDefault();
         return secret != null && Sign(secret, query) == query["hmac"] ? 200 : 401;
+    }
+
+    static void ServeFile(Stream stream, string target, Dictionary<string, string> headers)
+    {
+        string file = Path.Combine(folder, "cloud", target.Split('?')[0].TrimStart('/'));
+        if (!File.Exists(file))
+        {
+            Write(stream, "HTTP/1.1 404 Not Found\r\nContent-Length: 0\r\nConnection: close\r\n\r\n");
+            return;
+        }
+        DateTime modified = File.GetLastWriteTimeUtc(file), since;
+        modified = modified.AddTicks(-(modified.Ticks % TimeSpan.TicksPerSecond)); // HTTP dates are in whole seconds
+        if (DateTime.TryParse(Header(headers, "If-Modified-Since"), CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal, out since)
+            && modified <= since)
+        {
+            Write(stream, "HTTP/1.1 304 Not Modified\r\nContent-Length: 0\r\nConnection: close\r\n\r\n");
+            return;
+        }
+        byte[] body = File.ReadAllBytes(file);
+        Write(stream, string.Format(CultureInfo.InvariantCulture, "HTTP/1.1 200 OK\r\nLast-Modified: {0:R}\r\nContent-Length: {1}\r\nConnection: close\r\n\r\n",
+            modified, body.Length));
+        stream.Write(body, 0, body.Length);
     }
 
     static string Sign(string secret, NameValueCollection query)

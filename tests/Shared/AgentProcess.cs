@@ -45,6 +45,9 @@ namespace Tests.Shared
             var psi = new ProcessStartInfo("mono-service", "--no-daemon -l:service.lock " + exe) { WorkingDirectory = Folder, UseShellExecute = false };
             psi.EnvironmentVariables["MONO_IOMAP"] = "all";
             psi.EnvironmentVariables["WMI_MACHINE_FILE"] = Path.Combine(RepoRoot, "stubs", "System.Management", "machine.xml");
+            // The plugins reach their outside servers through the system proxy: unless a test gives its proxy stand-in,
+            // a closed loopback port, so that nothing leaves the machine (Mono's proxy bypasses loopback addresses).
+            psi.EnvironmentVariables["http_proxy"] = "http://127.0.0.1:9";
             foreach (var pair in environment ?? new Dictionary<string, string>())
                 psi.EnvironmentVariables[pair.Key] = pair.Value;
             process = Process.Start(psi);

@@ -156,6 +156,24 @@ namespace Telemetry.Tests
             Assert.Equal(Enumerable.Range(0, tripped).Select(i => i.ToString()), sent.Select(e => e["additionalData2"]));
         }
 
+        [Fact]
+        public void HeartBeatSendsOneEventHalfAMinuteAfterStartAndRecordsIt()
+        {
+            const string agentKey = @"SOFTWARE\Torritix\Torritix Help & Support";
+            using (var key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(agentKey))
+                key.DeleteValue("LastHeartbeat", false);
+            fixture.Agent.Dispose();
+            int before = fixture.WaitFor(es => true).Count;
+
+            fixture.StartAgent();
+            fixture.Agent.WaitForLog("Send heartbeat. Value =", 60);
+
+            Func<ServerEvent, bool> heartbeat = e => e.Status == 200 && e["eventTypeName"] == "ApplicationHeartbeat";
+            Assert.Single(fixture.WaitFor(es => es.Skip(before).Any(heartbeat)).Skip(before).Where(heartbeat));
+            using (var key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(agentKey))
+                Assert.NotNull(key.GetValue("LastHeartbeat"));
+        }
+
         private static T Keyed<T>(T eventObj) where T : LoggerEventObj
         {
             eventObj.ApiKey = ApiKey;

@@ -96,7 +96,7 @@ namespace Torritix.Tribbles.Plugins.Apollo.Plugins
             TaskFactory taskFactory = new TaskFactory();
             taskFactory.StartNew(() =>
             {
-                if (serviceName != null && serviceName.IndexOfAny(new char[] { '"', '&', '|', '<', '>', '^', '%' }) >= 0)
+                if (serviceName != null && serviceName.IndexOfAny(new char[] { '"', '|', '<', '>', '^', '%' }) >= 0)
                 {
                     Log.Info("Invalid service name, restart skipped.");
                     return;
@@ -194,7 +194,7 @@ namespace Torritix.Tribbles.Plugins.Apollo.Plugins
             }
             if (success)
             {
-                string dest = AppDomain.CurrentDomain.BaseDirectory + localFile;
+                string dest = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, localFile);
                 File.Copy(tempFile, dest, true);
                 Log.Info("Download config");
                 Log.Debug("Download config file: " + dest);

@@ -17,6 +17,7 @@ namespace Torritix.Tribbles.Plugins.Apollo.Plugins
        Version = SharedAssemblyInfo.PluginVersion,
        Id = "{5CA45EAD-FCDF-4AF4-88A5-D508EC99036C}",
        Description = "Provides the capabilities to update config from Azure server")]
+    [PluginRequires(Id = "{4b930521-171b-4491-906f-03318eb4d71b}", Version = "2.0.2")]
     class Plugin : LANLARELBasePlugin
     {
         #region [ Private Variables ]
