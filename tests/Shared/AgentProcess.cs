@@ -47,7 +47,8 @@ namespace Tests.Shared
             psi.EnvironmentVariables["WMI_MACHINE_FILE"] = Path.Combine(RepoRoot, "stubs", "System.Management", "machine.xml");
             // The plugins reach their outside servers through the system proxy: unless a test gives its proxy stand-in,
             // a closed loopback port, so that nothing leaves the machine (Mono's proxy bypasses loopback addresses).
-            psi.EnvironmentVariables["http_proxy"] = "http://127.0.0.1:9";
+            if (string.IsNullOrEmpty(psi.EnvironmentVariables["http_proxy"]))
+                psi.EnvironmentVariables["http_proxy"] = "http://127.0.0.1:9";
             foreach (var pair in environment ?? new Dictionary<string, string>())
                 psi.EnvironmentVariables[pair.Key] = pair.Value;
             process = Process.Start(psi);

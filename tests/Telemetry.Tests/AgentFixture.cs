@@ -52,6 +52,9 @@ namespace Telemetry.Tests
             User = machine.Descendants("UserName").First().Value;
             ServiceTag = machine.Descendants("class").First(c => (string)c.Attribute("name") == "Win32_BIOS").Element("instance").Element("SerialNumber").Value;
             AgentProcess.SetOobe(true);
+            // The service's one heartbeat (30 s after start) is left to its own test, so it can't meet a failing server here.
+            using (var key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Torritix\Torritix Help & Support"))
+                key.SetValue("LastHeartbeat", DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss"));
             File.Delete(BufferFile);
             try
             {
