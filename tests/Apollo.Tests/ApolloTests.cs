@@ -18,29 +18,17 @@ namespace Apollo.Tests
     /// </summary>
     public sealed class ServerFixture : IDisposable
     {
-        private readonly string work = Path.Combine(Path.GetTempPath(), "Apollo.Tests." + Guid.NewGuid().ToString("N"));
-        private readonly Process server;
+        private readonly TelemetryServerProcess server = new TelemetryServerProcess("YOUR_API_KEY YOUR_SECRET_KEY"); // the plugin's settings keys
 
         public ServerFixture()
         {
-            string here = Path.GetDirectoryName(typeof(ServerFixture).Assembly.Location);
-            string config = Path.Combine(work, "config"), folder = Path.Combine(work, "server");
-            Run("bash", $"\"{Path.Combine(here, "make-certs.sh")}\" \"{folder}\"", config);
-            Run("cert-sync", $"--user --quiet \"{Path.Combine(folder, "ca.crt")}\"", config);
-            File.WriteAllText(Path.Combine(folder, "keys.txt"), "YOUR_API_KEY YOUR_SECRET_KEY\n"); // the plugin's settings keys
-            Events = Path.Combine(folder, "events.log");
+            Events = Path.Combine(server.Folder, "events.log");
             // CloudAddress: https://cloudappconfig.blob.core.windows.net/mdlc/{0}/ALBEDEX.Cloud.Config, {0} the product version.
-            Served = Path.Combine(folder, "cloud", "mdlc", AssemblyName.GetAssemblyName(Path.Combine(AgentProcess.RepoRoot, "out", "MDLCSvc.exe")).Version.ToString(), "ALBEDEX.Cloud.Config");
-
-            server = Process.Start(new ProcessStartInfo("mono", $"\"{Path.Combine(here, "TelemetryServer.exe")}\" \"{folder}\"")
-            {
-                UseShellExecute = false,
-                RedirectStandardOutput = true
-            });
+            Served = Path.Combine(server.Folder, "cloud", "mdlc", AssemblyName.GetAssemblyName(Path.Combine(AgentProcess.RepoRoot, "out", "MDLCSvc.exe")).Version.ToString(), "ALBEDEX.Cloud.Config");
             Environment = new Dictionary<string, string>
             {
-                { "http_proxy", "http://127.0.0.1:" + server.StandardOutput.ReadLine().Split(':').Last() },
-                { "XDG_CONFIG_HOME", config },
+                { "http_proxy", server.Proxy },
+                { "XDG_CONFIG_HOME", server.ConfigHome },
                 { "LANG", "en_US.UTF-8" },
                 { "PATH", Path.Combine(AgentProcess.RepoRoot, "stubs", "ServiceManager") + ":" + System.Environment.GetEnvironmentVariable("PATH") }
             };
@@ -55,22 +43,7 @@ namespace Apollo.Tests
         /// <summary>The telemetry requests the server got.</summary>
         public string Events { get; }
 
-        public void Dispose()
-        {
-            server.Kill();
-            Directory.Delete(work, true);
-        }
-
-        private static void Run(string program, string arguments, string configHome)
-        {
-            var start = new ProcessStartInfo(program, arguments) { UseShellExecute = false };
-            start.EnvironmentVariables["XDG_CONFIG_HOME"] = configHome;
-            using (Process process = Process.Start(start))
-            {
-                process.WaitForExit();
-                Assert.Equal(0, process.ExitCode);
-            }
-        }
+        public void Dispose() => server.Dispose();
     }
 
     // The plugin's one job, run at each start of the service: fetch a newer cloud config beside the exe.

@@ -17,22 +17,12 @@ namespace LanlarelSdk.Tests
         public const string ApiKey = "TestApiKey", SecretKey = "TestSecretKey";
         static readonly string LogPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData),
             "Torritix", "Torritix Foundation Services", "Logs", "FoundationServices.log");
-        readonly string work = Path.Combine(Path.GetTempPath(), "LanlarelSdk.Tests." + Guid.NewGuid().ToString("N"));
-        readonly Process server;
+        readonly TelemetryServerProcess server = new TelemetryServerProcess(ApiKey + " " + SecretKey);
 
         public FoundationAgent()
         {
-            string here = Path.GetDirectoryName(typeof(FoundationAgent).Assembly.Location);
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(work, "config"));
-            Run("bash", $"\"{Path.Combine(here, "make-certs.sh")}\" \"{ServerFolder}\"");
-            Run("cert-sync", $"--user --quiet \"{Path.Combine(ServerFolder, "ca.crt")}\"");
-            File.WriteAllText(Path.Combine(ServerFolder, "keys.txt"), ApiKey + " " + SecretKey);
-            server = Process.Start(new ProcessStartInfo("mono", $"\"{Path.Combine(here, "TelemetryServer.exe")}\" \"{ServerFolder}\"")
-            {
-                UseShellExecute = false,
-                RedirectStandardOutput = true
-            });
-            Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + server.StandardOutput.ReadLine().Split(':').Last());
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", server.ConfigHome);
+            Environment.SetEnvironmentVariable("http_proxy", server.Proxy);
             // Events left unsent by an earlier run of the agent would be sent first.
             File.Delete(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Torritix", "Torritix Foundation Services", "aptvent.dat"));
             Agent = Start();
@@ -40,7 +30,7 @@ namespace LanlarelSdk.Tests
 
         public AgentProcess Agent { get; }
 
-        public string ServerFolder => Path.Combine(work, "server");
+        public string ServerFolder => server.Folder;
 
         public static AgentProcess Start()
         {
@@ -61,17 +51,7 @@ namespace LanlarelSdk.Tests
         public void Dispose()
         {
             Agent.Dispose();
-            server.Kill();
-            Directory.Delete(work, true);
-        }
-
-        static void Run(string program, string arguments)
-        {
-            using (Process process = Process.Start(new ProcessStartInfo(program, arguments) { UseShellExecute = false }))
-            {
-                process.WaitForExit();
-                Assert.Equal(0, process.ExitCode);
-            }
+            server.Dispose();
         }
     }
 }

@@ -22,28 +22,16 @@ namespace Telemetry.Tests
     public sealed class AgentFixture : IDisposable
     {
         public const string ApiKey = "TestApiKey", SecretKey = "TestSecretKey";
-        private readonly string work = Path.Combine(Path.GetTempPath(), "Telemetry.Tests." + Guid.NewGuid().ToString("N"));
-        private readonly Process server;
+        private readonly TelemetryServerProcess server = new TelemetryServerProcess(
+            ApiKey + " " + SecretKey, "YOUR_API_KEY YOUR_SECRET_KEY"); // the tests' key pair and the plugin settings' pair
         private readonly Dictionary<string, string> environment;
 
         public AgentFixture()
         {
-            string here = Path.GetDirectoryName(typeof(AgentFixture).Assembly.Location);
-            string config = Path.Combine(work, "config");
-            Run("bash", $"\"{Path.Combine(here, "make-certs.sh")}\" \"{ServerFolder}\"", config);
-            Run("cert-sync", $"--user --quiet \"{Path.Combine(ServerFolder, "ca.crt")}\"", config);
-            // The server knows the tests' key pair and the placeholder pair of the plugin's settings.
-            File.WriteAllLines(Path.Combine(ServerFolder, "keys.txt"), new[] { ApiKey + " " + SecretKey, "YOUR_API_KEY YOUR_SECRET_KEY" });
-
-            server = Process.Start(new ProcessStartInfo("mono", $"\"{Path.Combine(here, "TelemetryServer.exe")}\" \"{ServerFolder}\"")
-            {
-                UseShellExecute = false,
-                RedirectStandardOutput = true
-            });
             environment = new Dictionary<string, string>
             {
-                { "http_proxy", "http://127.0.0.1:" + server.StandardOutput.ReadLine().Split(':').Last() },
-                { "XDG_CONFIG_HOME", config },
+                { "http_proxy", server.Proxy },
+                { "XDG_CONFIG_HOME", server.ConfigHome },
                 { "LANG", "en_US.UTF-8" }
             };
 
@@ -62,7 +50,7 @@ namespace Telemetry.Tests
             }
             catch
             {
-                server.Kill();
+                server.Dispose();
                 throw;
             }
         }
@@ -71,7 +59,7 @@ namespace Telemetry.Tests
 
         public static string ServiceTag { get; private set; }
 
-        public string ServerFolder => Path.Combine(work, "server");
+        public string ServerFolder => server.Folder;
 
         /// <summary>Where the AppTelemetry plugin keeps unsent events between runs (%ProgramData%\Torritix\&lt;service&gt;).</summary>
         public static string BufferFile => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData),
@@ -112,20 +100,8 @@ namespace Telemetry.Tests
         public void Dispose()
         {
             Agent.Dispose();
-            server.Kill();
+            server.Dispose();
             File.Delete(BufferFile);
-            Directory.Delete(work, true);
-        }
-
-        private static void Run(string program, string arguments, string configHome)
-        {
-            var start = new ProcessStartInfo(program, arguments) { UseShellExecute = false };
-            start.EnvironmentVariables["XDG_CONFIG_HOME"] = configHome;
-            using (Process process = Process.Start(start))
-            {
-                process.WaitForExit();
-                Assert.Equal(0, process.ExitCode);
-            }
         }
     }
 
