@@ -14,7 +14,7 @@ results=$(mktemp -d)
 status=0
 for dll in tests/*/bin/Debug/*.Tests.dll; do
     name=$(basename "$dll" .dll)
-    mono "$runner" "$dll" -noshadow -xml "$results/$name.xml" || status=1
+    timeout 1200 mono "$runner" "$dll" -noshadow -xml "$results/$name.xml" || status=1
 done
 python3 - "$results" <<'PY' || status=1
 import glob, sys, xml.etree.ElementTree as ET

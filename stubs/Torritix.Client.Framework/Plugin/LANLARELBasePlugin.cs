@@ -142,6 +142,8 @@ namespace Torritix.Client.Framework.Plugin
             try
             {
                 host = new ServiceHost(serviceType);
+                // Clients keep their sessions open (net.pipe's habit); Mono's default of 10 sessions a host would stall the 11th.
+                host.Description.Behaviors.Add(new ServiceThrottlingBehavior { MaxConcurrentSessions = int.MaxValue, MaxConcurrentCalls = int.MaxValue, MaxConcurrentInstances = int.MaxValue });
                 Uri loopback = PipeLoopback.ToLoopback(address);
                 ServiceEndpoint endpoint = host.AddServiceEndpoint(contractType, PipeLoopback.CreateBinding(), loopback);
                 PipeLoopback.PrepareContract(endpoint.Contract);
