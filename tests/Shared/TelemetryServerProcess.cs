@@ -19,6 +19,9 @@ namespace Tests.Shared
             string here = Path.GetDirectoryName(typeof(TelemetryServerProcess).Assembly.Location);
             Run("bash", $"\"{Path.Combine(here, "make-certs.sh")}\" \"{Folder}\"");
             Run("cert-sync", $"--user --quiet \"{Path.Combine(Folder, "ca.crt")}\"");
+            // Mono 6.8 builds its user store path in two steps without a lock (.mono, then .mono/new-certs): a process whose
+            // first two TLS checks run at once may keep .mono/Trust as its trust store, and refuse every server after that.
+            Run("ln", $"-s new-certs/Trust \"{Path.Combine(ConfigHome, ".mono", "Trust")}\"");
             File.WriteAllLines(Path.Combine(Folder, "keys.txt"), keyPairs);
             server = Process.Start(new ProcessStartInfo("mono", $"\"{Path.Combine(here, "TelemetryServer.exe")}\" \"{Folder}\"")
             {
