@@ -64,6 +64,9 @@ namespace Torritix.Client.Framework.Agent
             lock (syncRoot)
             {
                 log.Info($"Starting agent {ServiceName} {ProductVersion}.");
+                // Mono's WCF blocks a pool thread in each capability's accept and in each open session: with the pool's
+                // default minimum (one a core) a new client waited, often for minutes, until the pool grew.
+                System.Threading.ThreadPool.SetMinThreads(100, 100);
                 foreach (IAgentPlugin plugin in CreatePlugins(LoadPluginTypes()))
                 {
                     string name = plugin.GetType().FullName;

@@ -11,6 +11,7 @@
 using System;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
+using System.Threading.Tasks;
 
 namespace Torritix.Client.Framework.Security
 {
@@ -44,7 +45,7 @@ namespace Torritix.Client.Framework.Security.Client
     /// </summary>
     public class ClientAgentFactory<T>
     {
-        private readonly ChannelFactory<T> factory;
+        private readonly Func<ChannelFactory<T>> newFactory;
         private readonly string endpointUri;
 
         public ClientAgentFactory(string endpointUri)
@@ -61,10 +62,15 @@ namespace Torritix.Client.Framework.Security.Client
             {
                 var address = new EndpointAddress(binding == null ? PipeLoopback.ToLoopback(endpointUri) : new Uri(endpointUri));
                 binding = binding ?? PipeLoopback.CreateBinding();
-                factory = callback == null
-                    ? new ChannelFactory<T>(binding, address)
-                    : new DuplexChannelFactory<T>(callback, binding, address);
-                PipeLoopback.PrepareContract(factory.Endpoint.Contract);
+                newFactory = () =>
+                {
+                    ChannelFactory<T> factory = callback == null
+                        ? new ChannelFactory<T>(binding, address)
+                        : new DuplexChannelFactory<T>(callback, binding, address);
+                    PipeLoopback.PrepareContract(factory.Endpoint.Contract);
+                    return factory;
+                };
+                newFactory();
             }
             catch (Exception ex)
             {
@@ -72,17 +78,30 @@ namespace Torritix.Client.Framework.Security.Client
             }
         }
 
+        /// <remarks>
+        /// Mono's net.tcp listener now and then loses a connection it has accepted (its accept queue is shared by threads
+        /// without a lock), and that client waits for the answer to its preamble with no time limit. So an open is given
+        /// 5 seconds and then tried again on a new connection (Mono's abort of the first closes its factory too), up to
+        /// the minute that an open has by default.
+        /// </remarks>
         public T CreateChannel()
         {
-            try
+            for (int attempt = 1; ; attempt++)
             {
-                T channel = factory.CreateChannel();
-                ((ICommunicationObject)channel).Open();
-                return channel;
-            }
-            catch (Exception ex)
-            {
-                throw new AppAuthenticationTimoutException($"Cannot connect to {endpointUri}: {ex.Message}", ex);
+                T channel = newFactory().CreateChannel();
+                Task open = Task.Run(() => ((ICommunicationObject)channel).Open());
+                try
+                {
+                    if (open.Wait(TimeSpan.FromSeconds(5)))
+                        return channel;
+                }
+                catch (AggregateException ex)
+                {
+                    throw new AppAuthenticationTimoutException($"Cannot connect to {endpointUri}: {ex.InnerException.Message}", ex.InnerException);
+                }
+                ((ICommunicationObject)channel).Abort();
+                if (attempt == 12)
+                    throw new AppAuthenticationTimoutException($"Cannot connect to {endpointUri}: no answer", new TimeoutException());
             }
         }
     }
