@@ -88,16 +88,17 @@ namespace Torritix.Client.Framework.Security.Client
         {
             for (int attempt = 1; ; attempt++)
             {
-                T channel = newFactory().CreateChannel();
-                Task open = Task.Run(() => ((ICommunicationObject)channel).Open());
+                T channel = default(T);
                 try
                 {
-                    if (open.Wait(TimeSpan.FromSeconds(5)))
+                    channel = newFactory().CreateChannel(); // Mono connects a duplex channel here
+                    if (Task.Run(() => ((ICommunicationObject)channel).Open()).Wait(TimeSpan.FromSeconds(5)))
                         return channel;
                 }
-                catch (AggregateException ex)
+                catch (Exception ex)
                 {
-                    throw new AppAuthenticationTimoutException($"Cannot connect to {endpointUri}: {ex.InnerException.Message}", ex.InnerException);
+                    Exception cause = (ex as AggregateException)?.InnerException ?? ex;
+                    throw new AppAuthenticationTimoutException($"Cannot connect to {endpointUri}: {cause.Message}", cause);
                 }
                 ((ICommunicationObject)channel).Abort();
                 if (attempt == 12)
