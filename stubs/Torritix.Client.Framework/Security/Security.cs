@@ -46,6 +46,7 @@ namespace Torritix.Client.Framework.Security.Client
     public class ClientAgentFactory<T>
     {
         private readonly Func<ChannelFactory<T>> newFactory;
+        private ChannelFactory<T> factory;
         private readonly string endpointUri;
 
         public ClientAgentFactory(string endpointUri)
@@ -70,7 +71,7 @@ namespace Torritix.Client.Framework.Security.Client
                     PipeLoopback.PrepareContract(factory.Endpoint.Contract);
                     return factory;
                 };
-                newFactory();
+                factory = newFactory();
             }
             catch (Exception ex)
             {
@@ -91,7 +92,7 @@ namespace Torritix.Client.Framework.Security.Client
                 T channel = default(T);
                 try
                 {
-                    channel = newFactory().CreateChannel(); // Mono connects a duplex channel here
+                    channel = factory.CreateChannel(); // Mono connects a duplex channel here
                     if (Task.Run(() => ((ICommunicationObject)channel).Open()).Wait(TimeSpan.FromSeconds(5)))
                         return channel;
                 }
@@ -103,6 +104,7 @@ namespace Torritix.Client.Framework.Security.Client
                 ((ICommunicationObject)channel).Abort();
                 if (attempt == 12)
                     throw new AppAuthenticationTimoutException($"Cannot connect to {endpointUri}: no answer", new TimeoutException());
+                factory = newFactory();
             }
         }
     }
