@@ -46,7 +46,8 @@ namespace ExternalSoldeVios
         Enabled,
         Disabled,
         Unknown,
-        NotSupported, Success
+        NotSupported,
+        Success
     }
 
     public enum AppState

@@ -54,7 +54,9 @@ namespace ContentManager.Tests
         {
             ActionArticle candidate = service.GetKnownCategory("Find Accessories").CandidateArticles.Single();
             Assert.Equal(new[] { "Shop for accessories", Path.Combine(ContentAgent.EnUs, "icons", "findaccessories.png") }, new[] { candidate.RefArticle, candidate.ActionIco });
-            Assert.Null(service.GetKnownCategory("Featured Articles"));
+            Assert.Equal(new[] { "Set up your Lumen", "Connect to a wireless network" },
+                service.GetKnownCategory("Featured Articles").CandidateArticles.Select(a => a.RefArticle));
+            Assert.Null(service.GetKnownCategory("Unknown Articles"));
         }
 
         [Fact]

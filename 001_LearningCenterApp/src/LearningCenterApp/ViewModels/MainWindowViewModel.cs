@@ -736,7 +736,7 @@ namespace LearningCenterApp.ViewModels
                     this.fixedCategory.CategoryCmd = new RelayCommand(
                         delegate(object ac)
                         {
-                            if (accArticle.LocationType == ContentLocationType.Url)
+                            if (accArticle.LocationType == ContentLocationType.Remote)
                             {
                                 Utils.Utils.OpenUrlByWebBrowser(accArticle.ContentPath);
                             }

@@ -67,6 +67,8 @@ namespace Torritix.LearningCenter
                 AlbedexContentUpdateClient.Logout(false);
             }
 
+            TorritixUpdateUtil.FinalizeTorritixUpdate();
+
             if (checkServiceTimer != null)
             {
                 checkServiceTimer.Dispose();

@@ -15,10 +15,15 @@ namespace Torritix.Tribbles.Plugins.ContentUpdate
         ApplyCompleted,
 
         ApplyFailed,
+
         Idle,
+
         Downloaded,
+
         Failed,
+
         RollingBack,
+
         ReadyToLaunch
     };
 }

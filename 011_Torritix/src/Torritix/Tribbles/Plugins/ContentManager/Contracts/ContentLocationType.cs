@@ -5,7 +5,6 @@ namespace Torritix.Tribbles.Plugins.ContentManager.Contracts
         //本地位置
         Local,
         //远端位置
-        Remote,
-        Url
+        Remote
     }
 }
