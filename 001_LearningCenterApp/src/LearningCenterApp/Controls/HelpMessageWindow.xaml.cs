@@ -19,6 +19,7 @@ namespace LearningCenterApp.Controls
         {
             this.InitializeComponent();
             this.Deactivated += new EventHandler(OnDeactivated);
+            tm.Tick += OnTick;
             this.DataContext = this;
             this.Topmost = true;
         }
@@ -31,12 +32,12 @@ namespace LearningCenterApp.Controls
         void OnTick(object sender, EventArgs e)
         {
             tm.Stop();
+            this.Deactivated -= OnDeactivated;
             this.Close();
         }
 
         void OnClose(object sender, RoutedEventArgs e)
         {
-            tm.Tick += OnTick;
             tm.Interval = TimeSpan.FromSeconds(.15);
             tm.Start();
         }

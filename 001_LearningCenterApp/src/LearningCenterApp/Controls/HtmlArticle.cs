@@ -96,7 +96,7 @@ namespace LearningCenterApp.Controls
                                                      }
 
                                                      function InitVideoShield() {
-                                                         $(window.document.body).CSS('overflow-y', 'hidden');
+                                                         $(window.document.body).css('overflow-y', 'hidden');
                                                          HideXScroll();
                                                      }
 
@@ -144,6 +144,11 @@ namespace LearningCenterApp.Controls
         /// The videoElements
         /// </summary>
         private List<HtmlElement> videoElements = new List<HtmlElement>();
+
+        /// <summary>
+        /// The click handler attached to each video element, kept so that it can be detached
+        /// </summary>
+        private Dictionary<HtmlElement, EventHandler> videoClickHandlers = new Dictionary<HtmlElement, EventHandler>();
 
         /// <summary>
         /// Prevents a default instance of the <see cref="HtmlArticle" /> class from being created.
@@ -456,13 +461,11 @@ namespace LearningCenterApp.Controls
             {
                 foreach (HtmlElement ele in this.videoElements)
                 {
-                    ele.DetachEventHandler("onclick", (sender1, e1) =>
-                    {
-                        this.PlayerCover_Click(ele, EventArgs.Empty);
-                    });
+                    ele.DetachEventHandler("onclick", this.videoClickHandlers[ele]);
                 }
 
                 this.videoElements.Clear();
+                this.videoClickHandlers.Clear();
             }
 
             // A single element with id "VideoShield" takes priority; the class-based search runs
@@ -471,10 +474,11 @@ namespace LearningCenterApp.Controls
             if (element != null)
             {
                 this.videoElements.Add(element);
-                element.AttachEventHandler("onclick", (sender1, e1) =>
+                this.videoClickHandlers[element] = (sender1, e1) =>
                 {
                     this.PlayerCover_Click(element, EventArgs.Empty);
-                });
+                };
+                element.AttachEventHandler("onclick", this.videoClickHandlers[element]);
             }
             else
             {
@@ -491,10 +495,11 @@ namespace LearningCenterApp.Controls
                         ele.SetAttribute("id", StringUtil.Format("VideoShield{0}", num));
                         // Each iteration's lambda captures its own ele, so every click handler
                         // passes the image that was clicked to PlayerCover_Click.
-                        ele.AttachEventHandler("onclick", (sender1, e1) =>
+                        this.videoClickHandlers[ele] = (sender1, e1) =>
                         {
                             this.PlayerCover_Click(ele, EventArgs.Empty);
-                        });
+                        };
+                        ele.AttachEventHandler("onclick", this.videoClickHandlers[ele]);
                         this.videoElements.Add(ele);
                         num++;
                         LogManager.Logger.Debug(StringUtil.Format("UpdateVideoElement RunInApp element html : {0}", ele.OuterHtml));

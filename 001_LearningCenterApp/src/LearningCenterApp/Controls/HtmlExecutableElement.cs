@@ -27,6 +27,11 @@
             /// </summary>
             private List<HtmlElement> runInAppElements = new List<HtmlElement>();
 
+            /// <summary>
+            /// The click handler attached to each element, kept so that Dispose detaches that same handler.
+            /// </summary>
+            private Dictionary<HtmlElement, EventHandler> clickHandlers = new Dictionary<HtmlElement, EventHandler>();
+
             public HtmlExecutableElement(List<HtmlElement> elements)
             {
                 runInAppElements = elements;
@@ -44,7 +49,8 @@
                 {
                     // The lambda passes the element itself as sender, because RunApp_Click reads
                     // all its attributes from that element.
-                    ele.AttachEventHandler("onclick", (sender1, e1) => RunApp_Click(ele, EventArgs.Empty));
+                    clickHandlers[ele] = (sender1, e1) => RunApp_Click(ele, EventArgs.Empty);
+                    ele.AttachEventHandler("onclick", clickHandlers[ele]);
                     LogManager.Logger.Debug(StringUtil.Format("UpdateExecableElement RunInApp element html : {0}", ele.OuterHtml));
                 }
             }
@@ -57,9 +63,10 @@
                     {
                         foreach (HtmlElement ele in runInAppElements)
                         {
-                            ele.DetachEventHandler("onclick", RunApp_Click);
+                            ele.DetachEventHandler("onclick", clickHandlers[ele]);
                         }
                         this.runInAppElements.Clear();
+                        this.clickHandlers.Clear();
                     }
                 }
             }
@@ -173,17 +180,19 @@
             {
                 try
                 {
-                    Process p = new Process();
-                    // With UseShellExecute false the file path is run directly, and CreateNoWindow
-                    // keeps a console window from appearing; the process is not waited on.
-                    p.StartInfo = new ProcessStartInfo
+                    using (Process p = new Process())
                     {
-                        UseShellExecute = false,
-                        CreateNoWindow = true,
-                        FileName = filePath,
-                        Arguments = arguments,
-                    };
-                    p.Start();
+                        // With UseShellExecute false the file path is run directly, and CreateNoWindow
+                        // keeps a console window from appearing; the process is not waited on.
+                        p.StartInfo = new ProcessStartInfo
+                        {
+                            UseShellExecute = false,
+                            CreateNoWindow = true,
+                            FileName = filePath,
+                            Arguments = arguments,
+                        };
+                        p.Start();
+                    }
                 }
                 catch (System.ComponentModel.Win32Exception e)
                 {

@@ -41,7 +41,7 @@ namespace LearningCenterApp.Utils
             {
                 DirectoryInfo dInfo = new DirectoryInfo(fullPath);
                 DirectorySecurity dSecurity = dInfo.GetAccessControl();
-                dSecurity.AddAccessRule(new FileSystemAccessRule(new SecurityIdentifier(WellKnownSidType.WorldSid, null),
+                dSecurity.AddAccessRule(new FileSystemAccessRule(WindowsIdentity.GetCurrent().User,
                     FileSystemRights.FullControl, InheritanceFlags.ObjectInherit | InheritanceFlags.ContainerInherit, PropagationFlags.NoPropagateInherit, AccessControlType.Allow));
                 dInfo.SetAccessControl(dSecurity);
             }, LogManager.Logger, (excp) =>
@@ -66,7 +66,7 @@ namespace LearningCenterApp.Utils
         {
             get
             {
-                return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Templates), "Torritix", BasicConstant.ServiceName);
+                return Path.Combine(Path.GetTempPath(), "Torritix", BasicConstant.ServiceName);
             }
         }
 

@@ -244,7 +244,9 @@ namespace LearningCenterApp.Utils
 
         private static bool CheckDUSupportedVersion(string VersionInfo)
         {
-            Version installedVersion = new Version(VersionInfo);
+            Version installedVersion;
+            if (!Version.TryParse(VersionInfo, out installedVersion))
+                return false;
             Version supportedVersion = new Version(SupportedVersion);
             if (installedVersion >= supportedVersion)
                 return true;
@@ -482,17 +484,6 @@ namespace LearningCenterApp.Utils
         public static void SetMouseEnterCommand(UIElement element, ICommand value)
         {
             element.SetValue(MouseEnterCommandProperty, value);
-            element.MouseEnter += (s, e) =>
-            {
-                UIElement el = s as UIElement;
-                ICommand command = GetMouseEnterCommand(el);
-
-                if (command != null)
-                {
-                    if (command.CanExecute(el))
-                        command.Execute(el);
-                }
-            };
         }
 
         public static ICommand GetMouseEnterCommand(UIElement element)
@@ -502,9 +493,20 @@ namespace LearningCenterApp.Utils
 
         private static void PropertyChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            if (e.NewValue != null && d != null && d is UIElement)
+            // The first command set on an element attaches its one handler, which runs the command the element holds.
+            if (e.NewValue != null && e.OldValue == null && d != null && d is UIElement)
             {
-                SetMouseEnterCommand(d as UIElement, e.NewValue as ICommand);
+                (d as UIElement).MouseEnter += (s, args) =>
+                {
+                    UIElement el = s as UIElement;
+                    ICommand command = GetMouseEnterCommand(el);
+
+                    if (command != null)
+                    {
+                        if (command.CanExecute(el))
+                            command.Execute(el);
+                    }
+                };
             }
         }
     }
@@ -517,17 +519,6 @@ namespace LearningCenterApp.Utils
         public static void SetMouseLeaveCommand(UIElement element, ICommand value)
         {
             element.SetValue(MouseLeaveCommandProperty, value);
-            element.MouseLeave += (s, e) =>
-            {
-                UIElement el = s as UIElement;
-                ICommand command = GetMouseLeaveCommand(el);
-
-                if (command != null)
-                {
-                    if (command.CanExecute(el))
-                        command.Execute(el);
-                }
-            };
         }
 
         public static ICommand GetMouseLeaveCommand(UIElement element)
@@ -537,9 +528,20 @@ namespace LearningCenterApp.Utils
 
         private static void PropertyChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            if (e.NewValue != null && d != null && d is UIElement)
+            // The first command set on an element attaches its one handler, which runs the command the element holds.
+            if (e.NewValue != null && e.OldValue == null && d != null && d is UIElement)
             {
-                SetMouseLeaveCommand(d as UIElement, e.NewValue as ICommand);
+                (d as UIElement).MouseLeave += (s, args) =>
+                {
+                    UIElement el = s as UIElement;
+                    ICommand command = GetMouseLeaveCommand(el);
+
+                    if (command != null)
+                    {
+                        if (command.CanExecute(el))
+                            command.Execute(el);
+                    }
+                };
             }
         }
     }

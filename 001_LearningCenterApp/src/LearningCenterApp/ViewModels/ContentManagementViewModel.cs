@@ -671,7 +671,7 @@ namespace LearningCenterApp.ViewModels
         /// </summary>
         private void SaveFeedbackInfo()
         {
-            this.feedbackCompletedList.Add(this.CurCategory.Articles.ToList()[this.ArticleIndexInCategory].Title, true);
+            this.feedbackCompletedList[this.CurCategory.Articles.ToList()[this.ArticleIndexInCategory].Title] = true;
             CacheDataController.GetInstance().FeedbackResultList = this.feedbackCompletedList;
             CacheDataController.GetInstance().SaveFeedbackCacheData();
         }

@@ -451,6 +451,7 @@ namespace LearningCenterApp.ViewModels
             (ex) =>
             {
                 LogManager.Logger.Debug("[GetArticlesAccordingKeyWords]:" + ex);
+                searchedArticles = null;
             });
         }
 

@@ -58,7 +58,7 @@ namespace LearningCenterApp.Utils.Log
         //Fatal, Failure
         public static void Fatal(string message)
         {
-            Log(message, EventLogEntryType.FailureAudit);
+            Log(message, EventLogEntryType.Error);
         }
     }
 }

@@ -54,7 +54,7 @@ namespace Torritix.Client.LearningCenter.UI.Common
         /// </function>
         public bool CanExecute(object parameter)
         {
-            return this.canExecute == null || this.canExecute((T)parameter);
+            return this.canExecute == null || this.canExecute((T)(parameter ?? default(T)));
         }
 
         /// <function date="2014-01-22">

@@ -51,6 +51,10 @@ namespace Torritix.Client.LearningCenter.UI.Plugins.AppService
                 success = false;
                 LogManager.Logger.Error("Ping the AppService plugin failed. " + ex.Message);
             }
+            catch (AppAuthenticationException ex)
+            {
+                LogManager.Logger.Error("Ping the AppService plugin: no user is signed in. " + ex.Message);
+            }
             return success;
         }
 

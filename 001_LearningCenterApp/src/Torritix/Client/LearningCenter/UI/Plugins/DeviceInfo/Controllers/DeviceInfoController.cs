@@ -77,7 +77,7 @@ namespace Torritix.Client.LearningCenter.UI.Plugins.DeviceInfo.Controllers
                 }
                 else
                 {                    
-                    model.Warranties = CacheDataController.GetInstance().CacheData.DeviceInfoModel.Warranties;
+                    model.Warranties = CacheDataController.GetInstance().CacheData.DeviceInfoModel?.Warranties ?? model.Warranties;
                     if (model.Warranties != null && model.Warranties.Count > 0)
                     {
                         foreach (var w in model.Warranties)
@@ -174,6 +174,10 @@ namespace Torritix.Client.LearningCenter.UI.Plugins.DeviceInfo.Controllers
             if (systemInfo != null)
             {
                 model = new DeviceInfoModel() { ServiceTag = systemInfo.ServiceTag, ExpressServiceCode = systemInfo.ExpressServiceTag.Replace("-", string.Empty), LOB = systemInfo.SystemModel, OSInfo = infoUtility.GetOSInformation(), BeautyShotImagePath = GetBeautyShotImagePath() };
+            }
+            else
+            {
+                return false;
             }
 
             ObtainWarranties();

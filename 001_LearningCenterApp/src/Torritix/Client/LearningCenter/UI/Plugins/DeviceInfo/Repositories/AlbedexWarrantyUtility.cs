@@ -62,7 +62,7 @@ namespace Torritix.Client.LearningCenter.UI.Plugins.DeviceInfo.Repositories
                     Environment.UserName);
             });
 
-            return task != null && task.Result;
+            return task != null && ExecuteActionWithoutException(() => task.Result);
         }
 
         internal IEnumerable<WarrantyInfo> GetWarranties(string serviceTag)
@@ -72,7 +72,7 @@ namespace Torritix.Client.LearningCenter.UI.Plugins.DeviceInfo.Repositories
                 return Proxy.GetWarranties(serviceTag);
             });
 
-            return task != null ? task.Result : null;
+            return task != null ? ExecuteActionWithoutException(() => task.Result) : null;
         }
 
         internal RegistrationInfo GetRegistrationInfo(string serviceTag)
@@ -83,7 +83,7 @@ namespace Torritix.Client.LearningCenter.UI.Plugins.DeviceInfo.Repositories
                     Environment.UserName);
             });
 
-            return task != null ? task.Result : null;
+            return task != null ? ExecuteActionWithoutException(() => task.Result) : null;
         }
 
         internal bool IsKickStartApplicationInstalled()

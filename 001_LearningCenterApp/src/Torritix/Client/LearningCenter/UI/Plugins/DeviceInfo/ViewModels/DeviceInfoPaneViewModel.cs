@@ -395,6 +395,7 @@ namespace Torritix.Client.LearningCenter.UI.Plugins.DeviceInfo.ViewModels
                     PowershellCommand.AddScript("Get-AppxPackage TorritixInc.TorritixProductRegistration");
                     PowershellCommand.Invoke();
                     var results = PowershellCommand.Invoke();
+                    PowershellCommand.Dispose();
                     if (results.Count == 0)
                     {
                         string files, files2, files3;
@@ -433,6 +434,7 @@ namespace Torritix.Client.LearningCenter.UI.Plugins.DeviceInfo.ViewModels
                                                         registerProcess.EnableRaisingEvents = true;
                                                         registerProcess.Start();
 
+                                                        registerTimer?.Dispose();
                                                         registerTimer = new Timer(new TimerCallback(OnRegisterTimer), null, 10000, 5000);
 
                                                         TelemetryHelper.AddTelemetry(Resources.RegisterEvent + " - " + registerPath, string.Empty);
