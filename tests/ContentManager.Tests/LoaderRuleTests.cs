@@ -45,6 +45,21 @@ namespace ContentManager.Tests
             Assert.Equal("Find Accessories", config.KnownCategories.Single().Title);
         }
 
+        [Fact]
+        public void CommentsInTheFiles_AndAMissingIndex_LoadNothingWrong()
+        {
+            string categories = Path.Combine(root, "Win10", "en-US", "Categories.xml");
+            File.WriteAllText(categories, File.ReadAllText(categories).Replace("<Article ", "<!-- an article --><Article ").Replace("<CandidateArticle ", "<!-- a candidate --><CandidateArticle "));
+            XmlSigner.Program.SignFile(categories);
+            PluginContext.LOB = "LUMEN";
+            CategoryConfig config = new CategoryConfigurationLoader(categories).LoadCategoryList();
+            Assert.Equal(new[] { "Get started", "Network", "Accessories" }, config.CategoryList.Select(c => c.Title));
+            Assert.Equal(new[] { "Find Accessories", "Featured Articles" }, config.KnownCategories.Select(c => c.Title));
+
+            IContentRepository repository = new ContentRepository(Path.Combine(root, "Win10"), true);
+            Assert.Null(repository.GetConfigFile("Microsoft Windows 10 Pro", "en-US"));
+        }
+
         public void Dispose()
         {
             Directory.Delete(root, true);

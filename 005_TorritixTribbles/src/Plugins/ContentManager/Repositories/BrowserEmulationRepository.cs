@@ -15,12 +15,13 @@ namespace Torritix.Tribbles.Plugins.ContentManager.Repositories
         /// <param name="processName">Name of the process.</param>
         internal void CheckBrowserEmulation(string processName)
         {
+            RegistryKey processEmuSubkey = null;
             try
             {
                 uint targetValueData = 11000u;
                 string emulationPath = @"SOFTWARE\Microsoft\Internet Explorer\Main\FeatureControl\FEATURE_BROWSER_EMULATION";
 
-                RegistryKey processEmuSubkey = Registry.LocalMachine.OpenSubKey(emulationPath + "\\" + processName, true);
+                processEmuSubkey = Registry.LocalMachine.OpenSubKey(emulationPath + "\\" + processName, true);
 
                 if (null != processEmuSubkey)
                 {
@@ -47,6 +48,10 @@ namespace Torritix.Tribbles.Plugins.ContentManager.Repositories
             catch(Exception ex)
             {
                 PluginContext.Logger.Error(ex); 
+            }
+            finally
+            {
+                processEmuSubkey?.Close();
             }
         }
 
@@ -81,6 +86,8 @@ namespace Torritix.Tribbles.Plugins.ContentManager.Repositories
                     inputLegacyModeSubkey.SetValue(processName, targetValueData, RegistryValueKind.DWord); 
                 }
             }
+
+            inputLegacyModeSubkey?.Close();
         }
 
         /// <summary>

@@ -83,6 +83,7 @@ namespace Torritix.Tribbles.Plugins.ContentManager.Repositories
         public CategoryConfig LoadCategoryList()
         {
             string cfgPath = this.cfgFilePath;
+            this.isValidConfiguration = true;
 
             CategoryConfig config = new CategoryConfig();
             List<Category> categoryList = new List<Category>();
@@ -257,6 +258,11 @@ namespace Torritix.Tribbles.Plugins.ContentManager.Repositories
 
             for (int i = 0; i < categoryNode.ChildNodes.Count; i++)
             {
+                if (categoryNode.ChildNodes[i].NodeType != XmlNodeType.Element)
+                {
+                    continue;
+                }
+
                 Article article = this.LoadArticle(categoryNode.ChildNodes[i]);
 
                 if (null != article)
@@ -317,6 +323,11 @@ namespace Torritix.Tribbles.Plugins.ContentManager.Repositories
             List<ActionArticle> candidateArticles = new List<ActionArticle>();
             for (int i = 0; i < node.ChildNodes.Count; i++)
             {
+                if (node.ChildNodes[i].NodeType != XmlNodeType.Element)
+                {
+                    continue;
+                }
+
                 candidateArticles.Add(this.LoadActionArticle(node.ChildNodes[i]));
             }
 
@@ -357,7 +368,7 @@ namespace Torritix.Tribbles.Plugins.ContentManager.Repositories
             }
             else
             {
-                this.LogInvalidArticle(contentPath);
+                this.LogInvalidArticle(articleNode.Attributes[CategoryConfigurationLoader.PathPropertyName].Value);
                 return null;
             }
         }

@@ -71,8 +71,8 @@ namespace Torritix.Tribbles.Plugins.ContentManager.Repositories
             if (this.CategoryCfgFiles == null || this.CategoryCfgFiles.Count() == 0)
             {
                 this.LoadContentRepoCfg();
-                if (!this.isValidConfiguration)
-                {   //  if the content repo xml had any issue, return null explicitly.
+                if (!this.isValidConfiguration || this.CategoryCfgFiles == null)
+                {   //  if the content repo xml was missing or had any issue, return null explicitly.
                     return null;
                 }
             }
@@ -117,6 +117,7 @@ namespace Torritix.Tribbles.Plugins.ContentManager.Repositories
         
         private void LoadContentRepoCfg()
         {
+            this.isValidConfiguration = true;
             if (this.repoBasePath == PluginContext.ContentRepoRoot)
             {
                 //load from embedded xml
@@ -200,6 +201,11 @@ namespace Torritix.Tribbles.Plugins.ContentManager.Repositories
 
                 for (int i = 0; i < cateCfgsNode.ChildNodes.Count; i++)
                 {
+                    if (cateCfgsNode.ChildNodes[i].NodeType != XmlNodeType.Element)
+                    {
+                        continue;
+                    }
+
                     cfgFiles.Add(this.ReadSingleCategoryCfgFile(cateCfgsNode.ChildNodes[i]));
                 }
             }
