@@ -137,6 +137,15 @@ namespace ContentUpdate.Tests
         }
 
         [Fact]
+        public void A_file_that_another_reader_holds_open_is_hashed()
+        {
+            string file = Path.Combine(temp, "a1.html");
+            File.WriteAllText(file, "abc");
+            using (File.OpenRead(file))
+                Assert.Equal("BA7816BF8F01CFEA414140DE5DAE2223B00361A396177A9CB410FF61F20015AD", PluginUtils.GetHashFromFile(file));
+        }
+
+        [Fact]
         public void The_whole_package_is_downloaded_when_more_than_80_percent_changed()
         {
             var package = new ContentPackage { Path = "\\p.zip", Size = 1000 };

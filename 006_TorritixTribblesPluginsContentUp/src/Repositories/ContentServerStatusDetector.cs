@@ -38,8 +38,9 @@ namespace Torritix.Tribbles.Plugins.ContentUpdate.Repositories
                     flag = true;
                 }             
             }
-            catch (WebException)
+            catch (WebException ex)
             {
+                ex.Response?.Close();
                 // Nothing need to be done. For the local access url, if the file is not existing,
                 // WebException will be fired ("The remote server returned an error: (403) Forbidden.")
                 // So here use this way to find the path is valid or not 

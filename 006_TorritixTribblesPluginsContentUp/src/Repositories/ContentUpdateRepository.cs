@@ -387,14 +387,18 @@ namespace Torritix.Tribbles.Plugins.ContentUpdate.Repositories
                             if (package.Checksum.Equals(hash))
                             {
                                 PluginContext.Logger.Info("File:{0} has been downloaded successfully!", package.Name);
-                                CompleteList.Add(package);
-
-                                // Downloaded is set only when the verified count equals the
-                                // requested count; with three entries, the third verified
-                                // completion flips the status and DownloadProcess stops waiting.
-                                if (CompleteList.Count == DownloadList.Count)
+                                // Completions arrive on pool threads at once: one adds and counts at a time.
+                                lock (CompleteList)
                                 {
-                                    downloadingStatus = UpdatingStatusEnum.Downloaded;
+                                    CompleteList.Add(package);
+
+                                    // Downloaded is set only when the verified count equals the
+                                    // requested count; with three entries, the third verified
+                                    // completion flips the status and DownloadProcess stops waiting.
+                                    if (CompleteList.Count == DownloadList.Count)
+                                    {
+                                        downloadingStatus = UpdatingStatusEnum.Downloaded;
+                                    }
                                 }
                             }
                             else
@@ -691,7 +695,7 @@ namespace Torritix.Tribbles.Plugins.ContentUpdate.Repositories
 
                 // Each entity gets its own WebClient; no new clients are started once a completion
                 // handler has marked the run Failed.
-                foreach (ContentEntity downLoadDetail in DownloadList)
+                foreach (ContentEntity downLoadDetail in DownloadList.ToList())
                 {
                     //if it has been cancelled
                     if (downloadingStatus == UpdatingStatusEnum.Failed)

@@ -95,8 +95,10 @@ namespace Torritix.Tribbles.ContentUpdate.Common
                     Directory.CreateDirectory(Constants.GetDownloadFolderPath(null));
                 }
 
-                WebClient wc = new WebClient();
-                wc.DownloadFile(Constants.PackageManifestUri, localFilepath);
+                using (WebClient wc = new WebClient())
+                {
+                    wc.DownloadFile(Constants.PackageManifestUri, localFilepath);
+                }
             }
             catch (Exception exp)
             {
@@ -124,8 +126,10 @@ namespace Torritix.Tribbles.ContentUpdate.Common
                     Directory.CreateDirectory(Path.GetDirectoryName(localFilepath));
                 }
 
-                WebClient wc = new WebClient();
-                wc.DownloadFile(Constants.GetAkamaiFullPath(relativePath), localFilepath);
+                using (WebClient wc = new WebClient())
+                {
+                    wc.DownloadFile(Constants.GetAkamaiFullPath(relativePath), localFilepath);
+                }
             }
             catch (Exception exp)
             {
@@ -142,7 +146,7 @@ namespace Torritix.Tribbles.ContentUpdate.Common
 
             try
             {
-                fs = new FileStream(fileName, System.IO.FileMode.Open);
+                fs = new FileStream(fileName, System.IO.FileMode.Open, FileAccess.Read, FileShare.Read);
 
                 using (SHA256 sha256 = new SHA256CryptoServiceProvider())
                 {
@@ -173,7 +177,7 @@ namespace Torritix.Tribbles.ContentUpdate.Common
                 return false;
             }
 
-            return extName.ToUpper().Equals(".ZIP");
+            return extName.ToUpperInvariant().Equals(".ZIP");
         }
 
         public static bool ZipPackage(string package, string destination)
@@ -188,6 +192,7 @@ namespace Torritix.Tribbles.ContentUpdate.Common
             ZipFile.CreateFromDirectory(package, tmpfile);
 
             File.Copy(tmpfile, destination);
+            File.Delete(tmpfile);
 
             if (File.Exists(destination))
             {
