@@ -5,12 +5,14 @@ using System.Security;
 
 namespace SystemInfo.Tests
 {
-    /// <summary>A physical disk: Win32_DiskDrive, plus an MSFT_PhysicalDisk row when busType is given.</summary>
+    /// <summary>A physical disk: Win32_DiskDrive, plus an MSFT_PhysicalDisk row when busType is given. C: is on the
+    /// disk marked HoldsC, else on the first.</summary>
     internal sealed class Disk
     {
         internal string Model, Serial = Guid.NewGuid().ToString("N").Substring(0, 8);
         internal long Size = 512110190592;
         internal int? BusType, MediaType, Spindle;
+        internal bool HoldsC;
     }
 
     /// <summary>Writes the machine description that the WMI and kernel32 stand-ins answer from (stubs/System.Management).</summary>
@@ -29,7 +31,8 @@ namespace SystemInfo.Tests
         {
             disks = disks.Length == 0 ? DefaultDisks : disks;
             Func<string, string> x = SecurityElement.Escape;
-            string drives = string.Concat(disks.Select(d => $@"<instance><Model>{x(d.Model)}</Model><SerialNumber>{d.Serial}</SerialNumber><Size type=""uint64"">{d.Size}</Size></instance>"));
+            int c = Math.Max(0, Array.FindIndex(disks, d => d.HoldsC));
+            string drives = string.Concat(disks.Select((d, i) => $@"<instance><Index type=""uint32"">{i}</Index><Model>{x(d.Model)}</Model><SerialNumber>{d.Serial}</SerialNumber><Size type=""uint64"">{d.Size}</Size></instance>"));
             string physical = string.Concat(disks.Where(d => d.BusType != null).Select(d =>
                 $@"<instance><SerialNumber>{d.Serial}</SerialNumber><BusType type=""uint16"">{d.BusType}</BusType>" +
                 (d.MediaType == null ? "" : $@"<MediaType type=""uint16"">{d.MediaType}</MediaType>") +
@@ -63,6 +66,8 @@ namespace SystemInfo.Tests
     <class name=""Win32_DiskDrive"">{drives}</class>
     <class name=""Win32_LogicalDisk"">
       <instance><Caption>C:</Caption><FileSystem>NTFS</FileSystem><Size type=""uint64"">510770802688</Size><FreeSpace type=""uint64"">212464201728</FreeSpace></instance></class>
+    <class name=""Win32_LogicalDiskToPartition""><instance><Antecedent>\\DESKTOP-T1\root\cimv2:Win32_DiskPartition.DeviceID=""Disk #{c}, Partition #1""</Antecedent>
+      <Dependent>\\DESKTOP-T1\root\cimv2:Win32_LogicalDisk.DeviceID=""C:""</Dependent></instance></class>
     <class name=""Win32_SystemEnclosure""><instance><ChassisTypes type=""uint16[]""><item>31</item></ChassisTypes></instance></class>
     <class name=""Win32_ComputerSystemProduct""><instance><IdentifyingNumber>{x(serviceTag)}</IdentifyingNumber></instance></class>
     <class name=""Win32_PnPEntity""><instance><Service>usbvideo</Service><DeviceID>USB\VID_8086&amp;PID_0A66&amp;MI_00\6&amp;1</DeviceID></instance></class>

@@ -207,6 +207,19 @@ namespace SystemInfo.Tests
         }
 
         [Fact]
+        public void EachDiskHasOnlyItsOwnPartitions()
+        {
+            using (new RunningAgent().Start(disks: new[] { Machine.DefaultDisks[0], new Disk { Model = "ST1000LM035-1RK172", BusType = 11, MediaType = 3, HoldsC = true } }))
+            {
+                var disks = service.GetStorageInfo();
+                Assert.Empty(disks[0].PartitionList);
+                Assert.Equal("C:", disks[1].PartitionList.Single().Drive);
+                Assert.Equal(212464201728L, disks[1].FreeSpace);
+                Assert.Equal("HDD", service.GetSummary().MediaTypeOfC);
+            }
+        }
+
+        [Fact]
         public void OobeDateIsTheEndTimeStampOfTheOobeStats()
         {
             using (RegistryKey stats = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\OOBE\Stats"))

@@ -109,6 +109,12 @@ namespace Torritix.Tribbles.Plugins.SystemInfo
 
         public static readonly string DiskCapacity = "Size";
 
+        public static readonly string DiskIndex = "Index";
+
+        public static readonly string PartitionOfLogicalDisk = "Antecedent";
+
+        public static readonly string LogicalDiskOfPartition = "Dependent";
+
         public static readonly string MediaType = "MediaType";
 
         public static readonly string BusType = "BusType";
@@ -144,6 +150,8 @@ namespace Torritix.Tribbles.Plugins.SystemInfo
         public static readonly string MSFTStorageNamespace = @"root\Microsoft\Windows\Storage";
 
         public static readonly string LogicalDisk = "SELECT * FROM Win32_LogicalDisk";
+
+        public static readonly string LogicalDiskToPartition = "SELECT * FROM Win32_LogicalDiskToPartition";
 
         public static readonly string SoftwareFeature = "SELECT * FROM Win32_SoftwareFeature";
         #endregion

@@ -97,7 +97,8 @@ namespace Torritix.Tribbles.Plugins.SystemInfo.Repository {
                         WmiManagementItem item = collection[0];
 
                         biosInfo.Manufacturer = GetPropertyValue(item, SystemInfoConstants.BiosManufacturer);
-                        biosInfo.ReleaseDate = GetPropertyValue(item, SystemInfoConstants.ReleaseDate).Substring( 0, 8 );
+                        string releaseDate = GetPropertyValue(item, SystemInfoConstants.ReleaseDate);
+                        biosInfo.ReleaseDate = releaseDate.Length >= 8 ? releaseDate.Substring( 0, 8 ) : releaseDate;
 
                         biosInfo.Version = GetPropertyValue(item, SystemInfoConstants.BiosVersion);
                         biosInfo.SMBiosVersion = GetPropertyValue(item, SystemInfoConstants.SMBiosMajorVersion) + "." + GetPropertyValue(item, SystemInfoConstants.SMBiosMinorVersion);
@@ -248,6 +249,7 @@ namespace Torritix.Tribbles.Plugins.SystemInfo.Repository {
                         }
                     }
 
+                    var logicalDiskToPartition = GetWmiCollection(SystemInfoConstants.LogicalDiskToPartition) ?? new List<WmiManagementItem>();
                     foreach(var item in (GetWmiCollection(SystemInfoConstants.DiskDrive) ?? new List<WmiManagementItem>())) {
                         DiskInfo diskInfo = new DiskInfo();
 
@@ -256,7 +258,11 @@ namespace Torritix.Tribbles.Plugins.SystemInfo.Repository {
                         diskInfo.Model = GetPropertyValue(item, SystemInfoConstants.DiskModel).Trim();
                         diskInfo.SerialNumber = GetPropertyValue(item, SystemInfoConstants.DiskSerialNumber).Trim();
                         diskInfo.Manufacturer = RetrieveDiskManufacture(diskInfo.Model);
-                        diskInfo.PartitionList = GetLogicalDiskInfo;
+                        // the logical disks on this disk's partitions, whose ids read "Disk #<disk index>, Partition #<n>"
+                        string partitionOfDisk = "Disk #" + GetPropertyValue(item, SystemInfoConstants.DiskIndex) + ",";
+                        diskInfo.PartitionList = GetLogicalDiskInfo.FindAll(p => logicalDiskToPartition.Exists(l =>
+                            GetPropertyValue(l, SystemInfoConstants.PartitionOfLogicalDisk).Contains(partitionOfDisk)
+                            && GetPropertyValue(l, SystemInfoConstants.LogicalDiskOfPartition).EndsWith("\"" + p.Drive + "\"")));
                         diskInfo.FreeSpace = diskInfo.PartitionList.Sum(p => p.Free);
                         diskInfo.UsedSpace = diskInfo.PartitionList.Sum(p => p.Used);
                         diskInfo.PhysicalCapacityInGB = ConvertToManufactureSize(diskInfo.Capacity);
@@ -542,7 +548,7 @@ namespace Torritix.Tribbles.Plugins.SystemInfo.Repository {
                     computerType = FormFactor.NoteBook;
                     Tryblock.Run(() => {
                         string pcSystemTypeEx = GetPropertyValue(SystemInfoConstants.ComputerSystems[0], "PCSystemTypeEx");
-                        if("8 11".Contains(pcSystemTypeEx))//convertible or 2n1
+                        if(new[] { "8", "11" }.Contains(pcSystemTypeEx))//convertible or 2n1
                         {
                             computerType = FormFactor.Convertible;
                         }
@@ -701,7 +707,7 @@ namespace Torritix.Tribbles.Plugins.SystemInfo.Repository {
                     localMachineRegistry = RegistryKey.OpenBaseKey(
                         RegistryHive.LocalMachine, Environment.Is64BitOperatingSystem ? RegistryView.Registry64 : RegistryView.Registry32);
 
-                    regkey = localMachineRegistry.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\OOBE\Stats", true);
+                    regkey = localMachineRegistry.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\OOBE\Stats", false);
 
                     byte[] dateValue = regkey.GetValue("EndTimeStamp") as byte[];
                     string dateValueStr = BitConverter.ToString(dateValue).Replace("-", " ");
@@ -721,6 +727,8 @@ namespace Torritix.Tribbles.Plugins.SystemInfo.Repository {
                         0);/*last paramater is seconds, but not MSEC*/
                     Logger.Debug("OOBE complete date equals: " + oobeDateTime);
                 });
+                regkey?.Close();
+                localMachineRegistry?.Close();
             }
             else {
                 string oobeDoneFile = Settings.Default.OOBEDoneFile;
@@ -741,6 +749,7 @@ namespace Torritix.Tribbles.Plugins.SystemInfo.Repository {
                             }
                         }
                     }
+                    File.Delete(copyTemp);
                 });
             }
             return oobeDateTime;
