@@ -355,6 +355,13 @@ namespace LANLAREL.SDK
             {
                 lock (lockObj)
                 {
+                    // A channel that a failed call left faulted is dropped for a new one.
+                    if (safeProxy != null && ((ICommunicationObject)safeProxy).State != CommunicationState.Opened)
+                    {
+                        ((ICommunicationObject)safeProxy).Abort();
+                        safeProxy = null;
+                    }
+
                     if (safeProxy == null)
                     {
                         try
@@ -910,7 +917,7 @@ namespace LANLAREL.SDK
             {
                 Thread.Sleep(regularInterval);
 
-                while (!cancellationTokenSource.IsCancellationRequested)
+                while (!cancellationTokenSource.IsCancellationRequested && !CancelSubscriptionChannelTokenSource.IsCancellationRequested)
                 {
                     try
                     {
