@@ -143,18 +143,18 @@ namespace Installation
 
                 WriteLogToFile(string.Format("DeleteRegistry enter with name: {0}", name));
 
-                RegistryKey Registry32 = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32);
-
-                RegistryKey UninstallKey = Registry32.OpenSubKey(regRootKey, true);
-                foreach (string subKeyName in UninstallKey.GetSubKeyNames())
+                using (RegistryKey Registry32 = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32))
+                using (RegistryKey UninstallKey = Registry32.OpenSubKey(regRootKey, true))
                 {
-                    if (subKeyName.Equals(regnamekeyword))
+                    foreach (string subKeyName in UninstallKey.GetSubKeyNames())
                     {
-                        UninstallKey.DeleteSubKeyTree(regnamekeyword);
-                        WriteLogToFile(string.Format("DeleteRegistry key {0} success", regnamekeyword));
+                        if (subKeyName.Equals(regnamekeyword))
+                        {
+                            UninstallKey.DeleteSubKeyTree(regnamekeyword);
+                            WriteLogToFile(string.Format("DeleteRegistry key {0} success", regnamekeyword));
+                        }
                     }
                 }
-                Registry32.Close();
             }
             catch (Exception ex)
             {
@@ -242,7 +242,7 @@ namespace Installation
 
         private static ProductInformation GetDLCValidProductCode(string installlocation)
         {
-            ProductInformation[] pList = GetProductCode(installlocation, RegistryView.Registry64);
+            ProductInformation[] pList = GetProductCode(installlocation, RegistryView.Registry32);
 
             if (pList != null)
             {
@@ -254,7 +254,8 @@ namespace Installation
         private static bool DeleteFile(string path)
         {
             bool IsSuccess = false;
-            while (!IsSuccess)
+            // A file that stays locked is given up after ten tries, a second apart.
+            for (int attempt = 1; !IsSuccess && attempt <= 10; attempt++)
             {
                 try
                 {
@@ -311,6 +312,8 @@ namespace Installation
                 try
                 {
                     RegistryKey programKey = UninstallKey.OpenSubKey(subKeyName);
+                    productVersion = programKey.GetValue("DisplayVersion") as string;
+                    installdate = programKey.GetValue("InstallDate") as string;
 
                     foreach (string valueName in programKey.GetValueNames())
                     {
@@ -351,13 +354,14 @@ namespace Installation
                             }
                         }
                     }
+                    programKey.Close();
                 }
-                catch
+                catch (Exception ex)
                 {
-                    Registry32.Close();
-                    return null;
+                    WriteLogToFile(string.Format("GetProductCode key \"{0}\" failed. Error is {1}", subKeyName, ex.Message));
                 }
             }
+            UninstallKey.Close();
             Registry32.Close();
             return plist;
         }

@@ -135,5 +135,36 @@ namespace UninstallDLC.Tests
                 Directory.Delete(legacy, true);
             }
         }
+
+        [Fact]
+        public void Delfile_data_gives_up_on_a_file_that_cannot_be_deleted()
+        {
+            string legacy = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Torritix", "My Torritix Learning Center");
+            string cache = Path.Combine(legacy, "CacheData.dat");
+            Directory.CreateDirectory(Path.Combine(legacy, "Downloads"));
+            File.WriteAllText(cache, "cache");
+            Chattr("+i", cache); // immutable: not even root may delete it
+            try
+            {
+                Run("/delfile", "data");
+
+                Assert.True(File.Exists(cache));
+                Assert.False(Directory.Exists(Path.Combine(legacy, "Downloads")));
+            }
+            finally
+            {
+                Chattr("-i", cache);
+                Directory.Delete(legacy, true);
+            }
+        }
+
+        static void Chattr(string flag, string path)
+        {
+            using (Process p = Process.Start("chattr", flag + " \"" + path + "\""))
+            {
+                p.WaitForExit();
+                Assert.Equal(0, p.ExitCode);
+            }
+        }
     }
 }
