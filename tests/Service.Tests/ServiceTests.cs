@@ -85,5 +85,11 @@ namespace Service.Tests
                 Assert.DoesNotContain("Default Config:", agent.Log);
             }
         }
+
+        [Fact]
+        public void A_directory_name_is_cleaned_of_both_path_separators()
+        {
+            Assert.Equal("a_b_c", Torritix.Tribbles.Common.FileUtil.CleanDirectoryNameForInvalidChars(@"a\b/c"));
+        }
     }
 }

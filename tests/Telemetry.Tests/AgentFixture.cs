@@ -42,7 +42,7 @@ namespace Telemetry.Tests
             AgentProcess.SetOobe(true);
             // The service's one heartbeat (30 s after start) is left to its own test, so it can't meet a failing server here.
             using (var key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Torritix\Torritix Help & Support"))
-                key.SetValue("LastHeartbeat", DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss"));
+                key.SetValue("LastHeartbeat", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
             File.Delete(BufferFile);
             try
             {

@@ -110,10 +110,13 @@ namespace MDLC.WinService
             Task.Factory.StartNew(() =>
             {
                 Logger.Debug(Properties.Resources.StartService);
-                // This runs inside an unawaited task, so an exception from base.OnStart is not
-                // seen by the service control manager.
                 base.OnStart(args);
-            });
+            }).ContinueWith(task =>
+            {
+                // The start failed inside the task: it is logged and the service stops rather than run without its work.
+                Logger.Error(task.Exception.InnerException);
+                Stop();
+            }, TaskContinuationOptions.OnlyOnFaulted);
         }
 
         protected override void OnStop()

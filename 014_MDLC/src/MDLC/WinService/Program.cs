@@ -187,7 +187,10 @@ namespace MDLC.WinService
             {
                 // 15 is written on every start; any failure, such as missing rights, is swallowed
                 // so that logger setup still goes ahead.
-                Registry.LocalMachine.CreateSubKey(regPath).SetValue("LogVerbosity", 15);
+                using (RegistryKey key = Registry.LocalMachine.CreateSubKey(regPath))
+                {
+                    key.SetValue("LogVerbosity", 15);
+                }
             }
             catch { }
 

@@ -103,7 +103,7 @@ namespace Torritix.Tribbles.Common
             // into '_' to give "ab_c.", and Trim('.') then removes the leading and trailing dots,
             // giving "ab_c".
             directoryName = directoryName.Replace("?", string.Empty);
-            return Regex.Replace(directoryName, "[?:\\/*\"<>|]", "_").Trim('.');
+            return Regex.Replace(directoryName, "[?:\\\\/*\"<>|]", "_").Trim('.');
         }
 
 

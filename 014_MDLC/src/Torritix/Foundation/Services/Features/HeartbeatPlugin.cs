@@ -60,7 +60,7 @@ namespace Torritix.Foundation.Services.Features
         /// The same format writes and parses LastHeartbeat; a stored value in any other shape fails
         /// TryParseExact and is treated as if no heartbeat had been sent.
         /// </summary>
-        readonly string DateFormat = "yyyy-MM-dd hh:mm:ss";
+        readonly string DateFormat = "yyyy-MM-dd HH:mm:ss";
 
         public HeartBeatPlugin(IAgent agent)
         {
