@@ -67,9 +67,10 @@ namespace Telemetry.Tests
 
         public AgentProcess Agent { get; private set; }
 
-        public void StartAgent()
+        /// <param name="machineFile">A machine description of the test's for the WMI stand-in, or null for the example.</param>
+        public void StartAgent(string machineFile = null)
         {
-            Agent = new AgentProcess().Start(environment);
+            Agent = new AgentProcess().Start(machineFile == null ? environment : new Dictionary<string, string>(environment) { { "WMI_MACHINE_FILE", machineFile } });
             Agent.WaitForLog("Agent started with");
         }
 

@@ -157,6 +157,27 @@ namespace Telemetry.Tests
         }
 
         [Fact]
+        public void EventsWaitWhileTheDeviceHeaderIsIncomplete()
+        {
+            string sysInfo = Path.Combine(Path.GetDirectoryName(BufferFile), "SystemInfo", "sysinfo.dat"); // the SystemInfo plugin's cache
+            string machine = Path.Combine(fixture.ServerFolder, "machine.xml");
+            File.WriteAllText(machine, File.ReadAllText(Path.Combine(global::Tests.Shared.AgentProcess.RepoRoot, "stubs", "System.Management", "machine.xml"))
+                .Replace("SMBIOSBIOSVersion>", "Unknown>")); // no BIOS version: the header's bv field is empty
+            fixture.Agent.Dispose();
+            File.Delete(sysInfo);
+            fixture.StartAgent(machine);
+            Assert.True(Telemetry().LogCustomEvent("HeaderWait", "x").IsLoggingSuccessful);
+            fixture.Agent.WaitForLog("Device header is not ready for DAWS event yet.");
+            Thread.Sleep(3000);
+            Assert.DoesNotContain(fixture.WaitFor(es => true), e => e["additionalData1"] == "HeaderWait");
+
+            fixture.Agent.Dispose(); // the waiting event is kept and sent by the next start, with its header
+            File.Delete(sysInfo);
+            fixture.StartAgent();
+            Assert.StartsWith("st=" + ServiceTag + ";", fixture.WaitFor(es => es.Any(e => Sent(e, 200, "HeaderWait"))).Single(e => e["additionalData1"] == "HeaderWait").DeviceInfo);
+        }
+
+        [Fact]
         public void HeartBeatSendsOneEventHalfAMinuteAfterStartAndRecordsIt()
         {
             const string agentKey = @"SOFTWARE\Torritix\Torritix Help & Support";

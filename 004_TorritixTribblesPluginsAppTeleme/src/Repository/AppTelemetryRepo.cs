@@ -171,6 +171,10 @@ namespace Torritix.Tribbles.Plugins.AppTelemetry.Repository
 
                 if (tokenSource != null)
                     tokenSource.Cancel();
+
+                // Wakes the worker so that it sees the cancellation and ends.
+                if (queueNotifier != null)
+                    queueNotifier.Set();
             });
         }
 
@@ -192,6 +196,10 @@ namespace Torritix.Tribbles.Plugins.AppTelemetry.Repository
 
                 if (tokenSource.Token.IsCancellationRequested)
                     return;
+
+                // Events wait until the device header is ready; its readiness check signals once it is.
+                if (String.IsNullOrEmpty(deviceHeader))
+                    continue;
 
                 // Keep checking to see if any event queued.
                 RepoEventObj repoEventObj;

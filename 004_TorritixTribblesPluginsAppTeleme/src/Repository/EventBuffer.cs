@@ -159,12 +159,14 @@ namespace Torritix.Tribbles.Plugins.AppTelemetry.Repository
             Logger.Debug("Buffer file path: " + path);
             Tryblock.Run(() =>
             {
-                // Saves a snapshot of the queue, then empties it. If saving throws, the rest of
-                // this block is skipped, so the queue is kept and result stays false.
-                Plugin.Instance.SaveDataToFile(eventQueue.ToList(), path);
-                Logger.Info("Export {0} event(s) to local file system cache. ", eventQueue.Count);
+                // Saves a snapshot of the queue, then removes the saved events from it; one buffered
+                // meanwhile stays. If saving throws, the rest of this block is skipped, so the queue
+                // is kept and result stays false.
+                var saved = eventQueue.ToList();
+                Plugin.Instance.SaveDataToFile(saved, path);
+                Logger.Info("Export {0} event(s) to local file system cache. ", saved.Count);
 
-                while (eventQueue.Count > 0)
+                foreach (var savedEvent in saved)
                 {
                     RepoEventObj repoEventObj;
                     eventQueue.TryDequeue(out repoEventObj);

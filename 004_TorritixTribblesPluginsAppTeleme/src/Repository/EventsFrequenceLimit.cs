@@ -56,6 +56,12 @@ namespace Torritix.Tribbles.Plugins.AppTelemetry.Repository
 
             lock (sync)
             {
+                // A caller that waited for the lock while the limit tripped is refused too.
+                if (overFlow)
+                {
+                    return;
+                }
+
                 int last5secsCount = EventCountPerTimeSpan(TimeSpan.FromSeconds(5));
                 int last30minsCount = EventCountPerTimeSpan(TimeSpan.FromMinutes(30));
                 // Counts are taken before this call is recorded, so 20 calls inside 5 seconds pass
