@@ -74,6 +74,7 @@ namespace Torritix.Tribbles.Plugins.Warranty.Repositories
             }
             
             object registeredDate = registryKey.GetValue(RegisteredKeyName);
+            registryKey.Close();
             if (registeredDate == null)
             {
                 return string.Empty;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Torritix.Tribbles.Common;
 using Torritix.Tribbles.Plugins.Warranty.Configuration;
@@ -72,7 +73,7 @@ namespace Torritix.Tribbles.Plugins.Warranty.Repositories
                             if (!string.IsNullOrEmpty(responseText))
                             {
                                 // Json null values don't deserialize properly, so they are replaced with empty strings
-                                responseText = responseText.Replace("null", "\"\"");
+                                responseText = Regex.Replace(responseText, @":\s*null\b", ":\"\"");
 
                                 JToken temp = JToken.Parse(responseText);
                                 if (temp is JArray)
@@ -119,9 +120,10 @@ namespace Torritix.Tribbles.Plugins.Warranty.Repositories
                 WarrantyInfo[] warrantiesWithExpiredDate = null;
 
                 string warrantyResult = await GetResponseFromWebService(serviceTag);
-                var response = ((dynamic)JToken.Parse(warrantyResult)).GetAssetWarrantyResponse.GetAssetWarrantyResult.Response.TorritixAsset.Warranties;
+                // The v4 answer that GetWarranties reads: an array of assets, each with its entitlements.
+                var response = ((dynamic)JToken.Parse(warrantyResult)).AssetWarrantyResponse[0];
 
-                responseText = Convert.ToString(response.Warranty);
+                responseText = Convert.ToString(response.AssetEntitlementData);
 
                 warrantiesWithExpiredDate = JsonConvert.DeserializeObject<WarrantyInfo[]>(responseText);
 

@@ -63,7 +63,7 @@ namespace Torritix.Tribbles.Plugins.Warranty.Repositories
 
                         var serviceLevelCode = ParseServiceLevelCode(slcDesPair[0]);
 
-                        if (!string.IsNullOrEmpty(serviceLevelCode) && !this.serviceDesDictionary.ContainsKey(serviceLevelCode))
+                        if (!string.IsNullOrEmpty(serviceLevelCode) && !this.serviceDesDictionary.ContainsKey(serviceLevelCode.ToUpper()))
                         {
                             this.serviceDesDictionary.Add(serviceLevelCode.ToUpper(), slcDesPair[1]);
                         }
