@@ -22,7 +22,7 @@ namespace ExternalSoldeVios
         {
             try
             {
-                SoldeVios.Log.InfoFormat("Calling Initialize with key: {0}...", key.Substring(0,6));
+                SoldeVios.Log.InfoFormat("Calling Initialize with key: {0}...", key.Substring(0, Math.Min(6, key.Length)));
 
                 _Key = key;
 
@@ -41,6 +41,7 @@ namespace ExternalSoldeVios
                 if (!bInited)
                 {
                     Log.ErrorFormat("Initialize failed.");
+                    wcfClient = null;
                     return false;
                 }
             }

@@ -74,9 +74,18 @@ namespace ExternalSoldeVios
 
         private static void InitializeThreadStart(object initilizeArgs)
         {
-            var args = (InitializeArgs)initilizeArgs;
-            Log.DebugFormat("Asking service to initilize client with args: {0}; RunAsUser: {1} from service.", args.UiProcessId, args.Key.Substring(0, 5));
-            _commChannel.Initialize(args.UiProcessId, args.Key);
+            // This runs on a thread of its own: a failure is logged here, as the instance Initialize does,
+            // since an exception left unhandled would end the process.
+            try
+            {
+                var args = (InitializeArgs)initilizeArgs;
+                Log.DebugFormat("Asking service to initilize client with args: {0}; RunAsUser: {1} from service.", args.UiProcessId, args.Key.Substring(0, Math.Min(5, args.Key.Length)));
+                _commChannel.Initialize(args.UiProcessId, args.Key);
+            }
+            catch (Exception ex)
+            {
+                Log.ErrorFormat("Error in attempt to call Initialize(): {0}", ex.StackTrace);
+            }
         }
 
         public static AutoCheckStatus IsAutoCheckEnabled()
@@ -107,6 +116,7 @@ namespace ExternalSoldeVios
 
         void OpenConnection()
         {
+            DuplexChannelFactory<ITorritixUpdateWcfSession> factory = null;
             try
             {
                 Log.Debug("Trying to open wcf connection...");
@@ -118,11 +128,14 @@ namespace ExternalSoldeVios
                 session.InactivityTimeout = TimeSpan.MaxValue;
                 binding.SendTimeout = TimeSpan.FromSeconds(30);
 
-                _commChannel = new DuplexChannelFactory<ITorritixUpdateWcfSession>(this, binding, address).CreateChannel();
+                factory = new DuplexChannelFactory<ITorritixUpdateWcfSession>(this, binding, address);
+                _commChannel = factory.CreateChannel();
                 ((ICommunicationObject)_commChannel).Open(OpenConnectionTimeout);
             }
             catch (Exception exception)
             {
+                // The failed attempt's factory and channel are released before the next one.
+                factory?.Abort();
                 Log.ErrorFormat("The communication channel to the windows service could not be established.  {0}", exception.Message);
             }
         }
