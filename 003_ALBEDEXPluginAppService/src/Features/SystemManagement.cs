@@ -15,9 +15,12 @@ namespace ALBEDEX.Plugin.AppService.Features
 
             try
             {
-                var query = new ManagementObjectSearcher("SELECT UserName FROM Win32_ComputerSystem");
-                var objList = query.Get().Cast<ManagementBaseObject>();
-                username = (string)objList.First()["UserName"];
+                using (var query = new ManagementObjectSearcher("SELECT UserName FROM Win32_ComputerSystem"))
+                using (var collection = query.Get())
+                {
+                    var objList = collection.Cast<ManagementBaseObject>();
+                    username = (string)objList.First()["UserName"];
+                }
             }
             catch (Exception)
             {
