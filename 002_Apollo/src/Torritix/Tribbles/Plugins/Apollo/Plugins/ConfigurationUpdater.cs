@@ -106,6 +106,7 @@ namespace Torritix.Tribbles.Plugins.Apollo.Plugins
                 myProcess.StartInfo.Arguments = @"/c net stop """ + serviceName + @""" & net start """ + serviceName + @"""";
                 Log.Info("Begin to restart service: {0}.", serviceName);
                 myProcess.Start();
+                myProcess.Dispose();
                 Log.Info("Restart success.");
 
             });
@@ -177,6 +178,7 @@ namespace Torritix.Tribbles.Plugins.Apollo.Plugins
                             {
                                 Log.Info("Download error: " + ex.Message);
                             }
+                            ((WebException)ex).Response.Close();
                             success = false;
                         }
                     }
