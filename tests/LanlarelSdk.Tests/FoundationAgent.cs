@@ -10,7 +10,8 @@ namespace LanlarelSdk.Tests
 {
     /// <summary>
     /// The "Torritix Foundation Services" stand-in agent under mono-service, with the telemetry server stand-in as the
-    /// system proxy (http_proxy) and its test CA in Mono's user certificate store (under a scratch XDG_CONFIG_HOME).
+    /// system proxy (http_proxy) and its test CA in Mono's user certificate store (under a scratch XDG_CONFIG_HOME), and a
+    /// user UI language (LANG), as the README starts it: the telemetry plugin sends once its device header is complete.
     /// </summary>
     public sealed class FoundationAgent : IDisposable
     {
@@ -34,7 +35,7 @@ namespace LanlarelSdk.Tests
 
         public static AgentProcess Start()
         {
-            var agent = new AgentProcess(exe: "FoundationServices.exe", logPath: LogPath).Start();
+            var agent = new AgentProcess(exe: "FoundationServices.exe", logPath: LogPath).Start(new System.Collections.Generic.Dictionary<string, string> { { "LANG", "en_US.UTF-8" } });
             agent.WaitForLog("Agent started with");
             return agent;
         }
