@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
 using System.Threading;
 using System.Web;
 using System.Xml.Linq;
@@ -90,6 +91,25 @@ namespace LanlarelSdk.Tests
             Assert.Equal("secretKey", Assert.Throws<ArgumentException>(() => new ApptelemetryService("3.1", "key", "")).ParamName);
             Assert.Equal("itemName", Assert.Throws<ArgumentException>(() => service.LogClickEvent("Click", null)).ParamName);
             Assert.Equal("fileVersion", Assert.Throws<ArgumentException>(() => service.LogFileUploadFailed("u", "f", "", "i", null, null)).ParamName);
+        }
+
+        [Fact]
+        public void NotificationSettingsKeepTheirValuesThroughTheDataContractSerializer()
+        {
+            T RoundTrip<T>(T value)
+            {
+                var serializer = new DataContractSerializer(typeof(T));
+                using (var stream = new MemoryStream())
+                {
+                    serializer.WriteObject(stream, value);
+                    stream.Position = 0;
+                    return (T)serializer.ReadObject(stream);
+                }
+            }
+
+            Assert.True(RoundTrip(new NotificationSettings { OnScreenAlert = true }).OnScreenAlert);
+            NotificationSettingItem item = RoundTrip(new NotificationSettingItem { Value = 15, Text = "15 minutes" });
+            Assert.Equal(new object[] { 15, "15 minutes" }, new object[] { item.Value, item.Text });
         }
 
         [Fact]
