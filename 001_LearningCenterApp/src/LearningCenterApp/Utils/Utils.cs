@@ -491,22 +491,25 @@ namespace LearningCenterApp.Utils
             return element.GetValue(MouseEnterCommandProperty) as ICommand;
         }
 
+        // One handler for each element, which runs the command that the element holds.
+        private static void OnMouseEnter(object s, MouseEventArgs e)
+        {
+            UIElement el = s as UIElement;
+            ICommand command = GetMouseEnterCommand(el);
+
+            if (command != null)
+            {
+                if (command.CanExecute(el))
+                    command.Execute(el);
+            }
+        }
+
         private static void PropertyChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            // The first command set on an element attaches its one handler, which runs the command the element holds.
-            if (e.NewValue != null && e.OldValue == null && d != null && d is UIElement)
+            if (e.NewValue != null && d != null && d is UIElement)
             {
-                (d as UIElement).MouseEnter += (s, args) =>
-                {
-                    UIElement el = s as UIElement;
-                    ICommand command = GetMouseEnterCommand(el);
-
-                    if (command != null)
-                    {
-                        if (command.CanExecute(el))
-                            command.Execute(el);
-                    }
-                };
+                (d as UIElement).MouseEnter -= OnMouseEnter;
+                (d as UIElement).MouseEnter += OnMouseEnter;
             }
         }
     }
@@ -526,22 +529,25 @@ namespace LearningCenterApp.Utils
             return element.GetValue(MouseLeaveCommandProperty) as ICommand;
         }
 
+        // One handler for each element, which runs the command that the element holds.
+        private static void OnMouseLeave(object s, MouseEventArgs e)
+        {
+            UIElement el = s as UIElement;
+            ICommand command = GetMouseLeaveCommand(el);
+
+            if (command != null)
+            {
+                if (command.CanExecute(el))
+                    command.Execute(el);
+            }
+        }
+
         private static void PropertyChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            // The first command set on an element attaches its one handler, which runs the command the element holds.
-            if (e.NewValue != null && e.OldValue == null && d != null && d is UIElement)
+            if (e.NewValue != null && d != null && d is UIElement)
             {
-                (d as UIElement).MouseLeave += (s, args) =>
-                {
-                    UIElement el = s as UIElement;
-                    ICommand command = GetMouseLeaveCommand(el);
-
-                    if (command != null)
-                    {
-                        if (command.CanExecute(el))
-                            command.Execute(el);
-                    }
-                };
+                (d as UIElement).MouseLeave -= OnMouseLeave;
+                (d as UIElement).MouseLeave += OnMouseLeave;
             }
         }
     }
