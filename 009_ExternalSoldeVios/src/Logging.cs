@@ -8,7 +8,7 @@ namespace ExternalSoldeVios
 {
     public static class Logging
     {
-        public static readonly string MainLogFileName = Path.Combine(k.File.LogPath, string.Format("DU_API_DLL ({0}).log", Environment.UserName));
+        public static readonly string MainLogFileName = Path.Combine(Constants.File.LogPath, string.Format("DU_API_DLL ({0}).log", Environment.UserName));
 
         static ILog _mainLogger;
         static ILog _serviceLogger;
@@ -77,7 +77,7 @@ namespace ExternalSoldeVios
             string appenderName = string.Format("{0}LoggerAppender", baseLoggerName);
 
             logger = LogManager.GetLogger(loggerName);
-            SetLevel(loggerName, k.ConfigDefault.LogLevel);
+            SetLevel(loggerName, Constants.ConfigDefault.LogLevel);
             AddAppender(loggerName, CreateAppender(appenderName, filename));
         }
 
@@ -94,7 +94,7 @@ namespace ExternalSoldeVios
             appender.File = fileName;
             appender.AppendToFile = true;
             appender.LockingModel = new log4net.Appender.FileAppender.MinimalLock(); // To relinquish lock after each write
-            appender.MaxFileSize = k.File.MaxLogFileSizeInBytes;
+            appender.MaxFileSize = Constants.File.MaxLogFileSizeInBytes;
             appender.MaxSizeRollBackups = 0;
             appender.RollingStyle = log4net.Appender.RollingFileAppender.RollingMode.Size;
 

@@ -121,7 +121,7 @@ namespace ExternalSoldeVios
             {
                 Log.Debug("Trying to open wcf connection...");
 
-                var address = new EndpointAddress(String.Format("{0}{1}/{2}", k.WinSvcPipeBaseUri, k.WinSvcPipeName, k.WinSvcEndpointName));
+                var address = new EndpointAddress(String.Format("{0}{1}/{2}", Constants.WinSvcPipeBaseUri, Constants.WinSvcPipeName, Constants.WinSvcEndpointName));
                 var session = new ReliableSessionBindingElement {Ordered = true};
                 var binding = new CustomBinding(session, new NamedPipeTransportBindingElement());
 

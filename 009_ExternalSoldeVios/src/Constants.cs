@@ -3,7 +3,7 @@ using System.IO;
 
 namespace ExternalSoldeVios
 {
-    public static class k
+    public static class Constants
     {
         public const string WinSvcPipeName = "WinSvcReceiverPipe_4e9dbae5-7d0b-4c6f-af63-2dfcae65839d";
         public const string WinSvcEndpointName = "Receiver_308fb0b1-585f-404c-abb4-6bedfed90039";
