@@ -311,10 +311,10 @@ namespace LANLAREL.SDK
             {
                 if (safeProxy != null)
                 {
-                    var obj = (ICommunicationObject)safeProxy;
-                    if (obj != null)
+                    var communicationObject = (ICommunicationObject)safeProxy;
+                    if (communicationObject != null)
                     {
-                        obj.Close();
+                        communicationObject.Close();
                         safeProxy = null;
                     }
                 }
