@@ -55,7 +55,6 @@ namespace LANLAREL.SDK
                 }
 
 
-                NetNamedPipeBinding netNamedBinding = new NetNamedPipeBinding();
                 safeProxy = new ClientAgentFactory<INotificationOTBPushApi>(baseUri, new InstanceContext(new NotificationCallback(null, null)), null).CreateChannel();
 
                 return safeProxy;
