@@ -217,8 +217,7 @@ namespace ALBEDEX.Plugin.Interface
         /// <returns>path of the beauty shot</returns>
         public string GetBeautyShotOfCurrentMachine()
         {
-            Task<string> task = Proxy.GetBeautyShotOfCurrentMachine();
-            return task.Result;
+            return Proxy.GetBeautyShotOfCurrentMachine().Result;
         }
     }
 
@@ -304,8 +303,7 @@ namespace ALBEDEX.Plugin.Interface
         /// <returns>full path of quick start guide pdf file</returns>
         public async Task<string> GetQuickStartGuidePath()
         {
-            Task<string> getQsgPath = Proxy.GetQuickStartGuidePath();
-            return await getQsgPath;
+            return await Proxy.GetQuickStartGuidePath();
         }
 
         /// <summary>
@@ -587,8 +585,7 @@ namespace ALBEDEX.Plugin.Interface
         /// <returns>service tag</returns>
         public string ServiceTag()
         {
-            SummaryInfo info = Proxy.GetSummary();
-            return info.ServiceTag;
+            return Proxy.GetSummary().ServiceTag;
         }
     }
     /// <summary>
