@@ -85,11 +85,11 @@ namespace Torritix.Tribbles.Plugins.ContentManager
                 return;
             }
 
-            string[] strArray = (summaryInfo.SystemModel ?? string.Empty).Split(new char[] { ' ', '-' });
-            if (strArray != null && strArray.Length != 0)
+            string[] modelParts = (summaryInfo.SystemModel ?? string.Empty).Split(new char[] { ' ', '-' });
+            if (modelParts != null && modelParts.Length != 0)
             {
-                string lob = strArray.FirstOrDefault<string>(p => !"Torritix".Equals(p, StringComparison.OrdinalIgnoreCase) && !"system".Equals(p, StringComparison.OrdinalIgnoreCase));
-                string modelNumber = strArray.LastOrDefault<string>(p => !"vPro".Equals(p, StringComparison.OrdinalIgnoreCase));
+                string lob = modelParts.FirstOrDefault<string>(p => !"Torritix".Equals(p, StringComparison.OrdinalIgnoreCase) && !"system".Equals(p, StringComparison.OrdinalIgnoreCase));
+                string modelNumber = modelParts.LastOrDefault<string>(p => !"vPro".Equals(p, StringComparison.OrdinalIgnoreCase));
                 FormFactor formFactor = summaryInfo.FormFactor;
                 PluginContext.LOB = lob;
                 PluginContext.ModelNumber = modelNumber;

@@ -87,9 +87,9 @@ namespace Torritix.Tribbles.Plugins.ContentManager.Repositories
             if (!IsIntegrityCheckIgnored && null != target)
             {
                 var categoryCfgFilePath = Path.Combine(repoBasePath, target.Path);
-                var article = new ManifestHelper().LoadContentManifestByCategoryFile(categoryCfgFilePath);
+                var manifest = new ManifestHelper().LoadContentManifestByCategoryFile(categoryCfgFilePath);
 
-                ManifestHelper.IntegrityCheck(article, string.Empty);
+                ManifestHelper.IntegrityCheck(manifest, string.Empty);
             }
 
             return target;
