@@ -8,7 +8,6 @@ namespace Torritix.Tribbles.ContentManager.Plugins
 {
     public static class PluginContext
     {
-        private static string os;
         private static string osLanguage;
         private static ILog logger = null;
         private static string serviceName = string.Empty;
@@ -17,13 +16,11 @@ namespace Torritix.Tribbles.ContentManager.Plugins
         {
             get
             {
-                ILog localLogger = logger;
-                if(null == localLogger)
+                if(null == logger)
                 {
-                    localLogger = new EmptyLogger();
+                    logger = new EmptyLogger();
                 }
 
-                logger = localLogger;
                 return logger;
             }
 
@@ -69,8 +66,7 @@ namespace Torritix.Tribbles.ContentManager.Plugins
         {
             get
             { 
-                os = SystemInfoRepository.GetOSInfo.Name;
-                return os;
+                return SystemInfoRepository.GetOSInfo.Name;
             }
         }
 

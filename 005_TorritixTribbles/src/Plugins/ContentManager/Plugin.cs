@@ -90,10 +90,9 @@ namespace Torritix.Tribbles.Plugins.ContentManager
             {
                 string lob = modelParts.FirstOrDefault<string>(p => !"Torritix".Equals(p, StringComparison.OrdinalIgnoreCase) && !"system".Equals(p, StringComparison.OrdinalIgnoreCase));
                 string modelNumber = modelParts.LastOrDefault<string>(p => !"vPro".Equals(p, StringComparison.OrdinalIgnoreCase));
-                FormFactor formFactor = summaryInfo.FormFactor;
                 PluginContext.LOB = lob;
                 PluginContext.ModelNumber = modelNumber;
-                PluginContext.MachineFormFactor = formFactor;
+                PluginContext.MachineFormFactor = summaryInfo.FormFactor;
                 PluginContext.ServiceTag = summaryInfo.ServiceTag;
             }
         }

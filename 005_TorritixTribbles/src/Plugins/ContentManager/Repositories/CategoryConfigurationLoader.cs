@@ -141,8 +141,7 @@ namespace Torritix.Tribbles.Plugins.ContentManager.Repositories
 
             config.CategoryList = categoryList;
 
-            List<ActionCategory> filterKnownCategories = this.FilterArticleInKnownCategories(categoryList, knowCategories);
-            config.KnownCategories = filterKnownCategories;
+            config.KnownCategories = this.FilterArticleInKnownCategories(categoryList, knowCategories);
 
             return config;
         }
