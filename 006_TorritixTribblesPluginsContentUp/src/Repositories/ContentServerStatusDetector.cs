@@ -24,7 +24,7 @@ namespace Torritix.Tribbles.Plugins.ContentUpdate.Repositories
 
         private bool IsMaintenanceFlagExisting()
         {
-            bool flag = false;
+            bool flagExists = false;
 
             //Request a file from the maintenance folder
             WebRequest request = HttpWebRequest.Create(Constants.GetAkamaiFullPath(MaintenanceFileName));
@@ -35,7 +35,7 @@ namespace Torritix.Tribbles.Plugins.ContentUpdate.Repositories
                 // We are only interested in whether Maintenance flag folder is existing or not
                 using (WebResponse response = request.GetResponse())
                 {
-                    flag = true;
+                    flagExists = true;
                 }             
             }
             catch (WebException ex)
@@ -46,7 +46,7 @@ namespace Torritix.Tribbles.Plugins.ContentUpdate.Repositories
                 // So here use this way to find the path is valid or not 
             }
             
-            return flag;
+            return flagExists;
         }
     }
 }

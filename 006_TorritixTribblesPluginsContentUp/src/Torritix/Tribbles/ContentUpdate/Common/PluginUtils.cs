@@ -254,8 +254,8 @@ namespace Torritix.Tribbles.ContentUpdate.Common
 
             Impersonator.RunImpersonated(() =>
             {
-                CultureInfo loc_culture = new CultureInfo((int)NativeMethods.GetUserDefaultUILanguage());
-                language = loc_culture.Name;
+                CultureInfo culture = new CultureInfo((int)NativeMethods.GetUserDefaultUILanguage());
+                language = culture.Name;
             });
 
             return language;
