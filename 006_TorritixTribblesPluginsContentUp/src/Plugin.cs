@@ -4,7 +4,6 @@ using Torritix.Client.Framework.Common;
 using Torritix.Client.Framework.Plugin;
 using Torritix.Tribbles.Plugins.ContentUpdate.Capabilities;
 using System.Threading.Tasks;
-using Object = System.Object;
 using Torritix.Tribbles.ContentUpdate.Common;
 
 namespace Torritix.Tribbles.Plugins.ContentUpdate

@@ -114,7 +114,6 @@ namespace Torritix.Tribbles.Plugins.ContentUpdate.Repositories
             {
                 if (Constants.IsTempFileName(path))
                 {
-                    Constants.GetNormalFileNameBack(path);
                     File.Move(path, Constants.GetNormalFileNameBack(path));
                 }
                 else

@@ -254,7 +254,7 @@ namespace Torritix.Tribbles.ContentUpdate.Common
 
             Impersonator.RunImpersonated(() =>
             {
-                CultureInfo culture = new CultureInfo((int)NativeMethods.GetUserDefaultUILanguage());
+                CultureInfo culture = new CultureInfo(NativeMethods.GetUserDefaultUILanguage());
                 language = culture.Name;
             });
 
