@@ -9,7 +9,7 @@ namespace Torritix.Tribbles.Plugins.ContentUpdate.Constants
         #region Plugin Attributes
         public const string PluginName = "ContentUpdate";
         public const string PluginVersion = "2.0.2";
-        public const string AssemblyVersion = "2.0.2" + ".0";
+        public const string AssemblyVersion = PluginVersion + ".0";
         public const string AssemblyFileVersion = AssemblyVersion;
         public const string PluginId = "{D040D062-A338-45F5-BF97-3B116B23DB92}";
         public const string PluginDescription = "This is a content update plugin.";
