@@ -35,7 +35,7 @@ namespace Installation
             WriteLogToFile(string.Format("DLC {0} product code is {1}, version number is {2}", version, pinfo.Productcode, pinfo.Productversion));
 
 
-            int i = -1;
+            int exitCode = -1;
 
             ProcessStartInfo psi = new ProcessStartInfo();
             psi.FileName = "MsiExec.exe";
@@ -43,10 +43,10 @@ namespace Installation
             using (Process proc = Process.Start(psi))
             {
                 proc.WaitForExit();
-                i = proc.ExitCode;
+                exitCode = proc.ExitCode;
             }
 
-            if (i == 0 || i == 3010) 
+            if (exitCode == 0 || exitCode == 3010) 
             {
                 WriteLogToFile(string.Format("DLC {0} uninstall success.", pinfo.Productversion));
                 return true;
@@ -180,9 +180,9 @@ namespace Installation
                             {
                                 if (valueName.Equals("InstallLocation"))
                                 {
-                                    object o = programKey.GetValue(valueName);
-                                    if (o == null) return;
-                                    string location = o.ToString();
+                                    object value = programKey.GetValue(valueName);
+                                    if (value == null) return;
+                                    string location = value.ToString();
                                     string keyword = "My Torritix Learning Center";
                                     if (!version.Equals("1.0"))
                                     {
@@ -329,10 +329,10 @@ namespace Installation
 
                         if (valueName.Equals("InstallLocation"))
                         {
-                            object o = programKey.GetValue(valueName);
-                            if (o != null && o.ToString().Contains(installlocationKeyword))
+                            object value = programKey.GetValue(valueName);
+                            if (value != null && value.ToString().Contains(installlocationKeyword))
                             {
-                                installlocation = o.ToString();
+                                installlocation = value.ToString();
 
                                 string[] parts = subKeyName.Split('_');
                                 foreach (string p in parts)
