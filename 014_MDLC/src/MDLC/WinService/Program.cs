@@ -194,10 +194,10 @@ namespace MDLC.WinService
             }
             catch { }
 
-            var LogFile = new LogFile(Properties.Resources.strAgentServiceLogName, Properties.Resources.strProductName, null, null);
-            ServiceContext.Logger = new Torritix.Tribbles.Common.Logging.DcfLogger(new Torritix.Client.Framework.Common.Log("MDLC", LogFile, regPath));
+            var logFile = new LogFile(Properties.Resources.strAgentServiceLogName, Properties.Resources.strProductName, null, null);
+            ServiceContext.Logger = new Torritix.Tribbles.Common.Logging.DcfLogger(new Torritix.Client.Framework.Common.Log("MDLC", logFile, regPath));
             // The logger already exists before its folder is made sure to exist below.
-            string loggerPath = LogFile.RootFolder;
+            string loggerPath = logFile.RootFolder;
             try
             {
                 if (!Directory.Exists(loggerPath))
