@@ -100,7 +100,6 @@ namespace MDLC.WinService
             // The task is keyed by RunTasks.RunDLC and the agent service name; its Exists, Create
             // and Delete calls control whether a later start is scheduled.
             var runTask = new RunWindowsServiceTask(nameof(RunTasks.RunDLC), Properties.Resources.strAgentServiceName);
-            var result = false;
             if (!oobeChecker.IsOobeCompleted())
             {
                 // Created only once, so repeated early exits reuse the existing task.
@@ -109,7 +108,7 @@ namespace MDLC.WinService
                     runTask.Create();
                 }
                 ServiceContext.Logger.Info("Oobe is not completed, 5 minutes later check it again.");
-                return result;
+                return false;
             }
             ServiceContext.Logger.Info("Oobe is completed.");
             // Deleting the task on a completed start stops further scheduled starts.
@@ -117,8 +116,7 @@ namespace MDLC.WinService
             {
                 runTask.Delete();
             }
-            result = true;
-            return result;
+            return true;
         }
 
         private static void InstallOrUninstall(string[] args)

@@ -202,13 +202,12 @@ namespace Torritix.Foundation.Services.Features
 
         private void SetRegistryLastHeartBeatPingPing()
         {
-            var key = RegLastHeartBeatPing;
             // Local time formatted with DateFormat, so IsRecentHeartBeatSent can parse it back
             // with TryParseExact.
             var value = DateTime.Now.ToString(DateFormat);
             Tryblock.Run(() =>
             {
-                ConfigurationMgrInstance.SetValue(key, value);
+                ConfigurationMgrInstance.SetValue(RegLastHeartBeatPing, value);
             });
             logger.Info("Send heartbeat. Value ={0}", value);
         }
