@@ -2,7 +2,7 @@ using System.Runtime.InteropServices;
 
 namespace mshtml
 {
-    // The MSHTML interfaces the app names beyond the ones above, called through IDispatch
+    // The MSHTML interfaces the app names beyond the ones in their own files, called through IDispatch
     // (IIDs and DISPIDs as in mshtml.h / mshtmdid.h).
 
     [ComImport]
