@@ -269,7 +269,7 @@ namespace LearningCenterApp.Controls
                         // culture name.
                         if ((((MainwindowReplacement)Application.Current.MainWindow.FindName("mainWindow"))!=null && 
                             ((MainwindowReplacement)Application.Current.MainWindow.FindName("mainWindow")).language_combobox!=null) &&
-                            ((System.Windows.Controls.ComboBox)((MainwindowReplacement)Application.Current.MainWindow.FindName("mainWindow")).language_combobox).SelectedItem != null && ((LANLARELCultural)((MainwindowReplacement)Application.Current.MainWindow.FindName("mainWindow")).language_combobox.SelectedItem).CultureDisplay.Equals("译文"))
+                            ((MainwindowReplacement)Application.Current.MainWindow.FindName("mainWindow")).language_combobox.SelectedItem != null && ((LANLARELCultural)((MainwindowReplacement)Application.Current.MainWindow.FindName("mainWindow")).language_combobox.SelectedItem).CultureDisplay.Equals("译文"))
                           windowObject.parent.invokeMethodbyName("setlanguage", "ZH-CN"); // Pseudo-loc content
                         else
                         windowObject.parent.invokeMethodbyName("setlanguage", CultureInfo.CurrentUICulture.ToString()); // Pseudo-loc content
