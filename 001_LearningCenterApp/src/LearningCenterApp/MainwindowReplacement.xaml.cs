@@ -739,7 +739,7 @@ namespace LearningCenterApp
             LearningCenterApp.ViewModels.SearchViewModel svm = this.searchControl.DataContext as LearningCenterApp.ViewModels.SearchViewModel;
             if (svm != null)
             {
-                svm.OnSearchArticleEventHandler += (obj, e) =>
+                svm.OnSearchArticleEventHandler += (sender, e) =>
                     {
                         mainVm.ShowFeaturedArticle(e.CategoryTitle,e.ArticleTitle);
                     };
@@ -951,10 +951,10 @@ namespace LearningCenterApp
                 {
                     this.FeedbackpageContainer.Content = null;
                 }
-                var cct = viewModel.CurrentContentType;
+                var contentType = viewModel.CurrentContentType;
                 // The browser is initialised again on each visit to the feedback page, before the
                 // control is given the view model's FeedbackPage data and placed in the container.
-                if (cct == LearningCenterApp.ViewModels.HomePageContentEnum.FeedbackPage)
+                if (contentType == LearningCenterApp.ViewModels.HomePageContentEnum.FeedbackPage)
                 {
                     feedbackCtrl.InitWebbrowser();
                     feedbackCtrl.DataContext = viewModel.FeedbackPage;

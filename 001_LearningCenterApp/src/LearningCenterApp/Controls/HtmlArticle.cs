@@ -249,9 +249,9 @@ namespace LearningCenterApp.Controls
         {
             // The scan looks only at src, so inline scripts or any other jQuery file name do not
             // count, and InjectPrerequisite then adds the bundled copy.
-            foreach (object obj in this.webBrowser.Document.GetElementsByTagName("script"))
+            foreach (object element in this.webBrowser.Document.GetElementsByTagName("script"))
             {
-                IHTMLScriptElement script = (IHTMLScriptElement)((HtmlElement)obj).DomElement;
+                IHTMLScriptElement script = (IHTMLScriptElement)((HtmlElement)element).DomElement;
                 if (script != null && script.src.Contains("jquery-2.1.1.js"))
                 {
                     return true;
@@ -485,14 +485,14 @@ namespace LearningCenterApp.Controls
                 // Matching images get ids VideoShield0, VideoShield1 and so on in document order.
                 // PlayerInitialization later names the player div "player" plus that id, such as
                 // playerVideoShield0.
-                int num = 0;
+                int coverIndex = 0;
                 foreach (HtmlElement ele in this.webBrowser.Document.GetElementsByTagName("img"))
                 {
                     // This is a substring test on the class attribute, so a class list such as
                     // "cover VideoShield" also matches.
                     if (ele.GetAttribute("className").Contains("VideoShield"))
                     {
-                        ele.SetAttribute("id", StringUtil.Format("VideoShield{0}", num));
+                        ele.SetAttribute("id", StringUtil.Format("VideoShield{0}", coverIndex));
                         // Each iteration's lambda captures its own ele, so every click handler
                         // passes the image that was clicked to PlayerCover_Click.
                         this.videoClickHandlers[ele] = (sender1, e1) =>
@@ -501,7 +501,7 @@ namespace LearningCenterApp.Controls
                         };
                         ele.AttachEventHandler("onclick", this.videoClickHandlers[ele]);
                         this.videoElements.Add(ele);
-                        num++;
+                        coverIndex++;
                         LogManager.Logger.Debug(StringUtil.Format("UpdateVideoElement RunInApp element html : {0}", ele.OuterHtml));
                     }
                 }

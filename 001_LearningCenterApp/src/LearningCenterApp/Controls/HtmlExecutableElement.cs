@@ -105,9 +105,9 @@
             {
                 // The article is looked up by its title and then its category is found, because
                 // ShowFeaturedArticle needs the category title as well.
-                AlbedexContentManagerUtility dcm = new AlbedexContentManagerUtility();
-                var article = dcm.GetArticle(title);
-                var category = dcm.GetCategory(article);
+                AlbedexContentManagerUtility contentManager = new AlbedexContentManagerUtility();
+                var article = contentManager.GetArticle(title);
+                var category = contentManager.GetCategory(article);
                 var mainwindow = System.Windows.Application.Current.MainWindow as MainwindowReplacement;
                 // Nothing happens unless the main window is a MainwindowReplacement whose
                 // DataContext is a MainWindowViewModel.

@@ -16,18 +16,18 @@ namespace LearningCenterApp.Controls
 
         private static T FindParent<T>(DependencyObject from) where T : class
         {
-            T local;
-            local = default(T);
-            DependencyObject obj = VisualTreeHelper.GetParent(from);
-            if (obj is T)
+            T parent;
+            parent = default(T);
+            DependencyObject visualParent = VisualTreeHelper.GetParent(from);
+            if (visualParent is T)
             {
-                local = obj as T;
+                parent = visualParent as T;
             }
-            else if (obj != null)
+            else if (visualParent != null)
             {
-                local = FindParent<T>(obj);
+                parent = FindParent<T>(visualParent);
             }
-            return local;
+            return parent;
         }
 
         private ListBoxItem GetTouchedItem(Point p)
