@@ -354,15 +354,15 @@ namespace LearningCenterApp.Controls
                 selectedIndex = listbox.SelectedIndex;
             }
 
-            var mode = DataContext as ContentManagementViewModel;
-            if (mode == null)
+            var viewModel = DataContext as ContentManagementViewModel;
+            if (viewModel == null)
             {
                 return;
             }
 
             // The selected index is -1 when the selection is cleared. Such an index, or one past
             // the list, returns without navigating.
-            if (selectedIndex < 0 || selectedIndex >= mode.ContentList.Count)
+            if (selectedIndex < 0 || selectedIndex >= viewModel.ContentList.Count)
             {
                 return;
             }
@@ -372,13 +372,13 @@ namespace LearningCenterApp.Controls
             // matched by title.
             Tryblock.Run(() =>
             {
-                mode.ArticleIndexInCategory = selectedIndex;
-                webBrowser.Navigate(mode.ContentList[selectedIndex].ContentPath);
+                viewModel.ArticleIndexInCategory = selectedIndex;
+                webBrowser.Navigate(viewModel.ContentList[selectedIndex].ContentPath);
                 SetArticleFeedbackCollapse();
 
-                if (!mode.FeedbackCompletedList.ContainsKey(mode.ContentList[selectedIndex].Title))
+                if (!viewModel.FeedbackCompletedList.ContainsKey(viewModel.ContentList[selectedIndex].Title))
                 {
-                    mode.ParpareFeedbackBarShow(ArticleFeedbackBorder, 15);
+                    viewModel.ParpareFeedbackBarShow(ArticleFeedbackBorder, 15);
                 }
             }, LogManager.Logger, (ex) =>
             {
@@ -402,25 +402,25 @@ namespace LearningCenterApp.Controls
                 selectedIndex = listbox.SelectedIndex;
             }
 
-            var mode = DataContext as ContentManagementViewModel;
-            if (mode == null)
+            var viewModel = DataContext as ContentManagementViewModel;
+            if (viewModel == null)
             {
                 return;
             }
 
-            if (selectedIndex < 0 || selectedIndex >= mode.ContentList.Count)
+            if (selectedIndex < 0 || selectedIndex >= viewModel.ContentList.Count)
             {
                 return;
             }
             Tryblock.Run(() =>
             {
-                mode.ArticleIndexInCategory = selectedIndex;
-                webBrowser.Navigate(mode.ContentList[selectedIndex].ContentPath);
+                viewModel.ArticleIndexInCategory = selectedIndex;
+                webBrowser.Navigate(viewModel.ContentList[selectedIndex].ContentPath);
                 SetArticleFeedbackCollapse();
 
-                if (!mode.FeedbackCompletedList.ContainsKey(mode.ContentList[selectedIndex].Title))
+                if (!viewModel.FeedbackCompletedList.ContainsKey(viewModel.ContentList[selectedIndex].Title))
                 {
-                    mode.ParpareFeedbackBarShow(ArticleFeedbackBorder, 15);
+                    viewModel.ParpareFeedbackBarShow(ArticleFeedbackBorder, 15);
                 }
             }, LogManager.Logger, (ex) =>
             {
@@ -438,8 +438,8 @@ namespace LearningCenterApp.Controls
             RenewWebBrowser();
 
             // Return HomePage Content Display.
-            var mode = this.DataContext as ContentManagementViewModel;
-            mode?.UpdateHomePageContentAction(HomePageContentEnum.HomePage);//update HomePageContent_grid view
+            var viewModel = this.DataContext as ContentManagementViewModel;
+            viewModel?.UpdateHomePageContentAction(HomePageContentEnum.HomePage);//update HomePageContent_grid view
 
             // Hides the feedback container and bar so they do not carry over to the home page.
             if (ArticleFeedbackContainer.Visibility == Visibility.Visible)
@@ -471,11 +471,11 @@ namespace LearningCenterApp.Controls
             if (ArticleFeedbackBorder.Opacity >= 1 && ArticleFeedbackBorder.Visibility == System.Windows.Visibility.Visible)
                 return;
 
-            if (DataContext is ContentManagementViewModel mode)
+            if (DataContext is ContentManagementViewModel viewModel)
             {
                 // The current article is looked up by ArticleIndexInCategory in CurCategory. If
                 // feedback is already completed for its title, the bar never shows.
-                if (mode.FeedbackCompletedList.ContainsKey(mode.CurCategory.Articles.ToList()[mode.ArticleIndexInCategory].Title))
+                if (viewModel.FeedbackCompletedList.ContainsKey(viewModel.CurCategory.Articles.ToList()[viewModel.ArticleIndexInCategory].Title))
                     return;
 
                 Point pointMousePosition = GetMousePositionWindowsForms();
@@ -496,7 +496,7 @@ namespace LearningCenterApp.Controls
                         && pointMousePosition.Y > (pointThisControlPosition.Y + this.ActualHeight * scaleYRatio / dpiFactor - ArticleFeedbackContainer.Height*scaleYRatio / dpiFactor)
                         && pointMousePosition.Y <  pointThisControlPosition.Y + this.ActualHeight * scaleYRatio / dpiFactor)
                     {
-                        mode.ShowFeedbackBar(ArticleFeedbackBorder);
+                        viewModel.ShowFeedbackBar(ArticleFeedbackBorder);
                     }
                 }
             }
