@@ -461,7 +461,7 @@ namespace Torritix.LearningCenter
             TimeSpan deltaSpan = new TimeSpan(0, 0, 0, 1, 0);
             bool isIntervalLongEnough = false;
 
-            if (((System.TimeSpan)(currentTime - SingleInstance.LaunchTime)).CompareTo(deltaSpan) > 0)
+            if ((currentTime - SingleInstance.LaunchTime).CompareTo(deltaSpan) > 0)
             {
                 TimeSpan span = currentTime - lastCallerTime;
                 if (span.CompareTo(deltaSpan) > 0)

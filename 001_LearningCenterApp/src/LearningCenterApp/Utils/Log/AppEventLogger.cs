@@ -23,12 +23,12 @@ namespace LearningCenterApp.Utils.Log
                 {
                     EventLog.CreateEventSource(appSource, appLog);
                 }
-            }, (ILog)null, ex => { });
+            }, null, ex => { });
         }
 
         private static void Log(string message, EventLogEntryType type)
         {
-            Tryblock.Run(() => EventLog.WriteEntry(appSource, message, type), (ILog)null, ex => { });
+            Tryblock.Run(() => EventLog.WriteEntry(appSource, message, type), null, ex => { });
         }
 
         //Debug
