@@ -11,18 +11,18 @@ namespace LearningCenterApp.Utils
             int tmp = devMode.dmPelsHeight;
             devMode.dmPelsHeight = devMode.dmPelsWidth;
             devMode.dmPelsWidth = tmp;
-            bool flag = false;
+            bool wasPortrait = false;
             if (devMode.dmDisplayOrientation == 1)
             {
                 devMode.dmDisplayOrientation = 0;
-                flag = true;
+                wasPortrait = true;
             }
             else if (devMode.dmDisplayOrientation == 3)
             {
                 devMode.dmDisplayOrientation = 0;
-                flag = true;
+                wasPortrait = true;
             }
-            if (flag)
+            if (wasPortrait)
             {
                 NativeMethods.ChangeDisplaySettings(ref devMode, 9);
             }

@@ -112,8 +112,8 @@ namespace LearningCenterApp.Utils
                 switch (type)
                 {
                     case AppTelemetryEventObjEnum.ClickEventObj:
-                        Response con = appTelemetryUtility.LogClickEvent(name, data);
-                        LogAppTelemetryEvent("Click Event", name, data, con);
+                        Response clickRes = appTelemetryUtility.LogClickEvent(name, data);
+                        LogAppTelemetryEvent("Click Event", name, data, clickRes);
                         break;
                     case AppTelemetryEventObjEnum.CustomEventObj:
                         Response cusRes = appTelemetryUtility.LogCustomEvent(name, data);

@@ -754,11 +754,11 @@ namespace Torritix.LearningCenter
                     {
                         if (mainWindow.contentManagementControl != null)
                         {
-                            var chendArticleTitleList = mainWindow.contentManagementControl.FindName("ArticleTitleList");
-                            var chendArticleTitleListBox = chendArticleTitleList as System.Windows.Controls.ListBox;
-                            if (chendArticleTitleListBox != null)
+                            var articleTitleList = mainWindow.contentManagementControl.FindName("ArticleTitleList");
+                            var articleTitleListBox = articleTitleList as System.Windows.Controls.ListBox;
+                            if (articleTitleListBox != null)
                             {
-                                var selectedArticle = chendArticleTitleListBox.SelectedItem as Torritix.Tribbles.Plugins.ContentManager.Contracts.Article;
+                                var selectedArticle = articleTitleListBox.SelectedItem as Torritix.Tribbles.Plugins.ContentManager.Contracts.Article;
 
                                 if (selectedArticle != null)
                                 {
