@@ -9,19 +9,19 @@ namespace LearningCenterApp.Utils
             {
                 return ConnectStatus.INTERNET_CONNECTION_NULL;
             }
-            if ((connectDes & 1) != 0)
+            if ((connectDes & (int)ConnectStatus.INTERNET_CONNECTION_MODEM) != 0)
             {
                 return ConnectStatus.INTERNET_CONNECTION_MODEM;
             }
-            if ((connectDes & 2) != 0)
+            if ((connectDes & (int)ConnectStatus.INTERNET_CONNECTION_LAN) != 0)
             {
                 return ConnectStatus.INTERNET_CONNECTION_LAN;
             }
-            if ((connectDes & 4) != 0)
+            if ((connectDes & (int)ConnectStatus.INTERNET_CONNECTION_PROXY) != 0)
             {
                 return ConnectStatus.INTERNET_CONNECTION_PROXY;
             }
-            if ((connectDes & 8) != 0)
+            if ((connectDes & (int)ConnectStatus.INTERNET_CONNECTION_MODEM_BUSY) != 0)
             {
                 return ConnectStatus.INTERNET_CONNECTION_MODEM_BUSY;
             }
