@@ -118,9 +118,9 @@ namespace LearningCenterApp.ViewModels
         private ObservableCollection<CategoryViewModel> CategoriesEng = new ObservableCollection<CategoryViewModel>();
 
         /// <summary>
-        /// Sets the object
+        /// Guards the update of the warranty panel
         /// </summary>
-        private object obj = new object();
+        private object warrantyUpdateLock = new object();
 
         /// <summary>
         /// Sets the visibility of the update to date status
@@ -778,7 +778,7 @@ namespace LearningCenterApp.ViewModels
             Tryblock.Run(
                   () =>
                   {
-                      lock (this.obj)
+                      lock (this.warrantyUpdateLock)
                       {
                           if (this.defaultNavPanelItem is WarrantyPanelViewModel)
                           {

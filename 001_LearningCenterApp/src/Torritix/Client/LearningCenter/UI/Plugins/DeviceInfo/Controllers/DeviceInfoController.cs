@@ -22,7 +22,7 @@ namespace Torritix.Client.LearningCenter.UI.Plugins.DeviceInfo.Controllers
     public class DeviceInfoController : IDeviceInfoController
     {
         private static DeviceInfoController instance;
-        private static object obj = new object();
+        private static object instanceLock = new object();
         private DeviceInfoModel model;
 
         /// <constructor date="2014-01-14">
@@ -121,7 +121,7 @@ namespace Torritix.Client.LearningCenter.UI.Plugins.DeviceInfo.Controllers
                 return instance;
             }
 
-            lock (obj)
+            lock (instanceLock)
             {
                 if (null == instance)
                 {
