@@ -24,21 +24,21 @@ namespace LearningCenterApp.ViewModels
 
         public CarouselViewModel()
         {
-            this.ActionCategories = new List<ActionArticle>();
+            this.CandidateArticles = new List<ActionArticle>();
             Tryblock.Run(
                 () =>
                 {
                     ActionCategory featured = new AlbedexContentManagerUtility().GetKnownCategory(FeaturedArticles);
                     if (featured != null && featured.CandidateArticles != null)
                     {
-                        this.ActionCategories = featured.CandidateArticles;
+                        this.CandidateArticles = featured.CandidateArticles;
                     }
                 },
                 LogManager.Logger);
             this.carouselTimer.Tick += (sender, e) => this.RunAnimation(true);
         }
 
-        public IList<ActionArticle> ActionCategories { get; private set; }
+        public IList<ActionArticle> CandidateArticles { get; private set; }
 
         public DispatcherTimer CarouselTimer
         {
@@ -63,7 +63,7 @@ namespace LearningCenterApp.ViewModels
         /// </summary>
         public ActionArticle CurrentArticle
         {
-            get { return this.ActionCategories.Count > 0 ? this.ActionCategories[this.carouselIndex] : null; }
+            get { return this.CandidateArticles.Count > 0 ? this.CandidateArticles[this.carouselIndex] : null; }
         }
 
         /// <summary>
@@ -85,7 +85,7 @@ namespace LearningCenterApp.ViewModels
         /// </summary>
         public void RunAnimation(bool forward)
         {
-            int count = this.ActionCategories.Count;
+            int count = this.CandidateArticles.Count;
             if (count > 0)
             {
                 this.CarouselIndex = (this.CarouselIndex + (forward ? 1 : count - 1)) % count;

@@ -158,17 +158,17 @@ namespace LearningCenterApp.ViewModels
 
                     this.InitCategories();
                     this.carouselCurrentArticles = new CarouselViewModel();
-                    if (this.carouselCurrentArticles.ActionCategories.Count > 0)
+                    if (this.carouselCurrentArticles.CandidateArticles.Count > 0)
                     {
-                        this.carouselCurrentArticles.SetButtonsVisibility(this.carouselCurrentArticles.ActionCategories.Count);
+                        this.carouselCurrentArticles.SetButtonsVisibility(this.carouselCurrentArticles.CandidateArticles.Count);
                         this.CarouselCurrentArticles.CarouselTimer.Start();
                         LogManager.Logger.Debug("The timer for Carousel is started at {0}", DateTime.Now.ToLongTimeString());
                         this.CarouselCurrentArticles.PressImageCmd = new RelayCommand(
                             delegate(object p)
                             {
                                 this.ArticlePageViewModel.SentTelemetryEvent = true;
-                                TelemetryHelper.AddTelemetry(this.GetArticlePathByTitle(this.CarouselCurrentArticles.ActionCategories[this.CarouselCurrentArticles.CarouselIndex].RefArticle), Resources.CarouselUserName);
-                                this.ShowFeaturedArticle(this.CarouselCurrentArticles.ActionCategories[this.CarouselCurrentArticles.CarouselIndex].RefArticle);
+                                TelemetryHelper.AddTelemetry(this.GetArticlePathByTitle(this.CarouselCurrentArticles.CandidateArticles[this.CarouselCurrentArticles.CarouselIndex].RefArticle), Resources.CarouselUserName);
+                                this.ShowFeaturedArticle(this.CarouselCurrentArticles.CandidateArticles[this.CarouselCurrentArticles.CarouselIndex].RefArticle);
                             });
                     }
 
