@@ -383,9 +383,8 @@ namespace LearningCenterApp.ViewModels
             get
             {
                 return new RelayCommand<FrameworkElement>(
-                    delegate(FrameworkElement p)
+                    delegate(FrameworkElement element)
                     {
-                        FrameworkElement element = p;
                         string tooltipTitle = Resources.Lbl_ServiceTagPromptTitle;
                         string tooltipText = Resources.Lbl_ServiceTagPromptContent;
                         Utils.HelpMessage.ShowPopupTooltip(tooltipTitle, tooltipText, element);
@@ -402,9 +401,8 @@ namespace LearningCenterApp.ViewModels
             get
             {
                 return new RelayCommand<FrameworkElement>(
-                    delegate(FrameworkElement p)
+                    delegate(FrameworkElement element)
                     {
-                        FrameworkElement element = p;
                         string tooltipTitle = Resources.Lbl_ExpressSeviceCodePromptTitle;
                         string tooltipText = Resources.Lbl_ExpressSeviceCodePromptContent;
                         Utils.HelpMessage.ShowPopupTooltip(tooltipTitle, tooltipText, element);
@@ -793,8 +791,7 @@ namespace LearningCenterApp.ViewModels
                                   warrantyShortcut.NavItemInstruction = this.DeviceInfoVM.DeviceInfoModel.IsUserRegistered ? (!string.IsNullOrEmpty(this.DeviceInfoVM.DeviceInfoModel.RegisteredDate) ? string.Format(CultureInfo.CurrentCulture, Resources.Lbl_UserHasRegisteredOn, this.DeviceInfoVM.DeviceInfoModel.RegisteredDate) : Resources.Tbox_WarrantyRegiInstruction) : Resources.Tbox_WarrantyNotRegiInstruction;
                                   warrantyShortcut.RegisterControlsVisibility = this.DeviceInfoVM.IsUserNotRegistered;
 
-                                  ObservableCollection<WarrantyItemsInfo> warItems = new ObservableCollection<WarrantyItemsInfo>();
-                                  warItems = this.DeviceInfoVM.GetWarrantItem();
+                                  ObservableCollection<WarrantyItemsInfo> warItems = this.DeviceInfoVM.GetWarrantItem();
                                   warrantyShortcut.WarrantyItems.Clear();
                                   foreach (var item in warItems)
                                   {
@@ -980,8 +977,7 @@ namespace LearningCenterApp.ViewModels
             Tryblock.Run(
                 () =>
                 {
-                    string duEnabled = string.Empty;
-                    duEnabled = TorritixUpdateUtil.TorritixUpdateEnalbed.ToString();
+                    string duEnabled = TorritixUpdateUtil.TorritixUpdateEnalbed.ToString();
                     if (duEnabled == Status.Enabled.ToString())
                     {
                         this.TorritixUpdatePromptGridVisibility = Visibility.Hidden;

@@ -203,9 +203,8 @@ namespace LearningCenterApp.ViewModels
         {
             get
             {
-                return new RelayCommand<TextBox>((p) =>
+                return new RelayCommand<TextBox>((textbox) =>
                 {
-                    TextBox textbox = p as TextBox;
                     if (textbox != null)
                     {
                         textbox.Focus();

@@ -374,9 +374,8 @@ namespace Torritix.Client.LearningCenter.UI.Plugins.DeviceInfo.ViewModels
         {
             get
             {
-                return new RelayCommand<FrameworkElement>(p =>
+                return new RelayCommand<FrameworkElement>(feTrigger =>
                 {
-                    FrameworkElement feTrigger = p;
                     string title = Resources.Lbl_RegisterPromptTitle;
                     string promptString = Resources.Lbl_RegisterPromptContent;
                     HelpMessage.ShowPopupTooltip(title, promptString, feTrigger);
