@@ -527,14 +527,14 @@ namespace LearningCenterApp.ViewModels
                 this.supportAssistAppPromtInfo.Remove(inline);
             }
 
-            string[] temp = prompt.Split(new string[] { Resources.Promo_SupportAssistApp }, StringSplitOptions.None);
-            this.supportAssistAppPromtInfo.Add(new Run(temp[0]));
+            string[] promptParts = prompt.Split(new string[] { Resources.Promo_SupportAssistApp }, StringSplitOptions.None);
+            this.supportAssistAppPromtInfo.Add(new Run(promptParts[0]));
             Hyperlink link = new Hyperlink(new Run(Resources.Promo_SupportAssistApp));
             link.Command = this.OnSupportCommand;
             link.Foreground = new SolidColorBrush(Color.FromArgb(255, 0, 125, 184));
             link.TextDecorations = null;
             this.supportAssistAppPromtInfo.Add(link);
-            this.supportAssistAppPromtInfo.Add(new Run(temp[1]));
+            this.supportAssistAppPromtInfo.Add(new Run(promptParts[1]));
         }
 
         /// <summary>

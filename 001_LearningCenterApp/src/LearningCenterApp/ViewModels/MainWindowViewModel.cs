@@ -144,9 +144,9 @@ namespace LearningCenterApp.ViewModels
                     AlbedexSystemInfoUtility systemInfoHelper = new AlbedexSystemInfoUtility();
                     this.Model.OSInformation = systemInfoHelper.GetOSInformation();
                     this.Model.BiosInformation = systemInfoHelper.GetBiosInformation();
-                    var tempSysInfo = systemInfoHelper.GetSystemInformation();
-                    this.Model.OSLanguage = tempSysInfo.MUILanguage;
-                    this.Model.Region = tempSysInfo.Region;
+                    var systemInfo = systemInfoHelper.GetSystemInformation();
+                    this.Model.OSLanguage = systemInfo.MUILanguage;
+                    this.Model.Region = systemInfo.Region;
                     this.Model.Lob = systemInfoHelper.GetLOB();
 
                     this.setPages =
@@ -585,10 +585,10 @@ namespace LearningCenterApp.ViewModels
             CategoryViewModel category = this.dynamicCategories.FirstOrDefault(cat => cat.DataModel.Articles.FirstOrDefault(art => art.Title.ToUpper() == articleTitle.ToUpper()) != null);
             if (category != null)
             {
-                Article a = category.DataModel.Articles.FirstOrDefault(art => art.Title.ToUpper() == articleTitle.ToUpper());
-                if (a != null)
+                Article article = category.DataModel.Articles.FirstOrDefault(art => art.Title.ToUpper() == articleTitle.ToUpper());
+                if (article != null)
                 {
-                    this.ShowFeaturedArticle(category.CategoryModel.Title, a.Title);
+                    this.ShowFeaturedArticle(category.CategoryModel.Title, article.Title);
                     return;
                 }
             }
@@ -597,7 +597,7 @@ namespace LearningCenterApp.ViewModels
                 category = this.CategoriesEng.FirstOrDefault(cat => cat.DataModel.Articles.FirstOrDefault(art => art.Title.ToUpper() == articleTitle.ToUpper()) != null);
                 if (category != null)
                 {
-                    Article a = category.DataModel.Articles.FirstOrDefault(art => art.Title.ToUpper() == articleTitle.ToUpper());
+                    Article article = category.DataModel.Articles.FirstOrDefault(art => art.Title.ToUpper() == articleTitle.ToUpper());
                     string currentUICultureName, siblingCultureName;
                     LocalizationUtil.ParseUICultureName(Thread.CurrentThread.CurrentUICulture.Name, out currentUICultureName, out siblingCultureName, true);
 
@@ -611,7 +611,7 @@ namespace LearningCenterApp.ViewModels
                         currentUICultureName = "pt-BR";
                     }
 
-                    string currentOSPath = a.ContentPath.Replace(@"\en\", @"\" + currentUICultureName + @"\");
+                    string currentOSPath = article.ContentPath.Replace(@"\en\", @"\" + currentUICultureName + @"\");
 
                     // find the category object
                     category = this.dynamicCategories.FirstOrDefault(cat => cat.DataModel.Articles.FirstOrDefault(art => art.ContentPath == currentOSPath) != null);
@@ -634,10 +634,10 @@ namespace LearningCenterApp.ViewModels
             CategoryViewModel category = this.dynamicCategories.FirstOrDefault(cat => cat.DataModel.Articles.FirstOrDefault(art => art.Title.ToUpper() == articleTitle.ToUpper()) != null);
             if (category != null)
             {
-                Article a = category.DataModel.Articles.FirstOrDefault(art => art.Title.ToUpper() == articleTitle.ToUpper());
-                if (a != null)
+                Article article = category.DataModel.Articles.FirstOrDefault(art => art.Title.ToUpper() == articleTitle.ToUpper());
+                if (article != null)
                 {
-                    return a.ContentPath;
+                    return article.ContentPath;
                 }
             }
 
@@ -699,11 +699,11 @@ namespace LearningCenterApp.ViewModels
             {
                 CategoryViewModel catViewModel = new CategoryViewModel(catModel);
                 catViewModel.LoadCategoryCmd = new RelayCommand<Category>(
-                    delegate(Category catModel1)
+                    delegate(Category selectedCategory)
                     {
-                        TelemetryHelper.AddTelemetry(Path.GetDirectoryName(catModel1.Articles.FirstOrDefault().ContentPath));
-                        this.BeforeShowCategory(catModel1);
-                        this.ArticlePageViewModel.ShowCategory(catModel1, 0);
+                        TelemetryHelper.AddTelemetry(Path.GetDirectoryName(selectedCategory.Articles.FirstOrDefault().ContentPath));
+                        this.BeforeShowCategory(selectedCategory);
+                        this.ArticlePageViewModel.ShowCategory(selectedCategory, 0);
                     });
 
                 this.dynamicCategories.Add(catViewModel);

@@ -614,11 +614,11 @@ namespace LearningCenterApp.ViewModels
         {
             if (inValideKeyWords.Count > 0)
             {
-                foreach (string k in inValideKeyWords)
+                foreach (string invalidKeyword in inValideKeyWords)
                 {
-                    if (k.Length <= searchKeyword.Length)
+                    if (invalidKeyword.Length <= searchKeyword.Length)
                     {
-                        if (searchKeyword.Substring(0, k.Length).ToLower().Equals(k.ToLower()))
+                        if (searchKeyword.Substring(0, invalidKeyword.Length).ToLower().Equals(invalidKeyword.ToLower()))
                         {
                             return false;
                         }

@@ -84,10 +84,10 @@ namespace Torritix.Client.LearningCenter.UI.Repositories
             {
                 Proxy.GetSummary();
             }
-            catch (EndpointNotFoundException eEx)
+            catch (EndpointNotFoundException ex)
             {
                 isSuccessful = false;
-                LogManager.Logger.Error("Ping the SystemInfo plugin failed. " + eEx.Message);
+                LogManager.Logger.Error("Ping the SystemInfo plugin failed. " + ex.Message);
             }
             catch (AlbedexUnavailableException ex)
             {

@@ -397,22 +397,22 @@ namespace Torritix.Client.LearningCenter.UI.Plugins.DeviceInfo.ViewModels
                     PowershellCommand.Dispose();
                     if (results.Count == 0)
                     {
-                        string files, files2, files3;
-                        files = Environment.GetFolderPath(System.Environment.SpecialFolder.ProgramFilesX86) + @"\Torritix Product Registration\prodreg.exe";
-                        files2 = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles) + @"\Torritix\Torritix Product Registration\ProductRegistration.exe";
-                        files3 = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles) + @"\Torritix\Product Registration\ProductRegistration.exe";
+                        string prodRegPath, torritixProductRegistrationPath, productRegistrationPath;
+                        prodRegPath = Environment.GetFolderPath(System.Environment.SpecialFolder.ProgramFilesX86) + @"\Torritix Product Registration\prodreg.exe";
+                        torritixProductRegistrationPath = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles) + @"\Torritix\Torritix Product Registration\ProductRegistration.exe";
+                        productRegistrationPath = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles) + @"\Torritix\Product Registration\ProductRegistration.exe";
                         string registerPath = string.Empty;
-                        if (File.Exists(files3))
+                        if (File.Exists(productRegistrationPath))
                         {
-                            registerPath = files3;
+                            registerPath = productRegistrationPath;
                         }
-                        else if (File.Exists(files2))
+                        else if (File.Exists(torritixProductRegistrationPath))
                         {
-                            registerPath = files2;
+                            registerPath = torritixProductRegistrationPath;
                         }
-                        else if (File.Exists(files))
+                        else if (File.Exists(prodRegPath))
                         {
-                            registerPath = files;
+                            registerPath = prodRegPath;
                         }
 
                         if (!string.IsNullOrEmpty(registerPath))
