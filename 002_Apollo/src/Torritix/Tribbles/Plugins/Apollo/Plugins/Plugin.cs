@@ -15,7 +15,7 @@ namespace Torritix.Tribbles.Plugins.Apollo.Plugins
     /// <seealso cref="Torritix.Client.Framework.Plugin.LANLARELBasePlugin" />
     [PluginInfo(Name = "Apollo",
        Version = SharedAssemblyInfo.PluginVersion,
-       Id = "{5CA45EAD-FCDF-4AF4-88A5-D508EC99036C}",
+       Id = Constants.ApolloConstants.PluginId,
        Description = "Provides the capabilities to update config from Azure server")]
     [PluginRequires(Id = "{4b930521-171b-4491-906f-03318eb4d71b}", Version = "2.0.2")]
     class Plugin : LANLARELBasePlugin
@@ -62,7 +62,7 @@ namespace Torritix.Tribbles.Plugins.Apollo.Plugins
         {
             get
             {
-                return "{5CA45EAD-FCDF-4AF4-88A5-D508EC99036C}";
+                return Constants.ApolloConstants.PluginId;
             }
         }
 
