@@ -42,7 +42,7 @@ namespace ALBEDEX.Plugin.AppService
         {
             get
             {
-                return "{F8C05BB6-A62A-4128-B0F4-8DBEEEDE1E97}";
+                return Constants.Constants.PluginId;
             }
         }
 
@@ -58,7 +58,7 @@ namespace ALBEDEX.Plugin.AppService
         {
             get
             {
-                return "1.0.0.2";
+                return Constants.Constants.AssemblyFileVersion;
             }
         }
 
