@@ -18,10 +18,10 @@ namespace Torritix.Tribbles.Plugins.AppTelemetry
     /// </summary>
     /// <seealso cref="LANLARELBasePlugin"/>
     [PluginInfo(Name = "AppTelemetry",
-                Version = "2.1.1",
-                Id = "{4b930521-171b-4491-906f-03318eb4d71b}",
+                Version = SharedAssemblyInfo.PluginVersion,
+                Id = Constants.AppTelemetryConstants.PluginId,
                 Description = "Provides the capabilities to log application events to the DAWS server")]
-    [PluginRequires(Id = "{44cadb51-6149-49b2-a02d-c4efcaa3e89b}", Version = "1.1.0")]
+    [PluginRequires(Id = "{44cadb51-6149-49b2-a02d-c4efcaa3e89b}", Version = Constants.AppTelemetryConstants.SystemInfoPluginVersion)]
     class Plugin : LANLARELBasePlugin
     {
         internal static Plugin Instance { get; private set; }
@@ -55,7 +55,7 @@ namespace Torritix.Tribbles.Plugins.AppTelemetry
         /// </summary>
         public override string Id
         {
-            get { return "{4b930521-171b-4491-906f-03318eb4d71b}"; }
+            get { return Constants.AppTelemetryConstants.PluginId; }
         }
 
         /// <summary>
@@ -71,7 +71,7 @@ namespace Torritix.Tribbles.Plugins.AppTelemetry
         /// </summary>
         public override string FullVersion
         {
-            get { return "2.1.1.0"; }
+            get { return SharedAssemblyInfo.AssemblyFileVersion; }
         }
 
         /// <summary>
