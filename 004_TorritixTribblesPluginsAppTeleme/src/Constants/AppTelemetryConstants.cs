@@ -9,8 +9,8 @@ namespace Torritix.Tribbles.Plugins.AppTelemetry.Constants
         public const string PluginId = "{4b930521-171b-4491-906f-03318eb4d71b}";
         public const string PluginDescription = "Provides the capabilities to log application events to the DAWS server";
 
-        public static readonly String EncryptedDawsUriProd = "https://telemetry.example/Action/LogEvent";
-        public static readonly String EncryptedDawsUriTest = "https://telemetry-test.example/Action/LogEvent";
-        public static readonly String EncryptedDawsUriDev = "https://telemetry-dev.example/action/logevent";
+        public static readonly String DawsUriProd = "https://telemetry.example/Action/LogEvent";
+        public static readonly String DawsUriTest = "https://telemetry-test.example/Action/LogEvent";
+        public static readonly String DawsUriDev = "https://telemetry-dev.example/action/logevent";
     }
 }

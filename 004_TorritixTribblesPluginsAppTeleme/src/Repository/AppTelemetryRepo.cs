@@ -497,9 +497,9 @@ namespace Torritix.Tribbles.Plugins.AppTelemetry.Repository
         {
             var curDawsUri = Settings.Default.DawsServiceUri.Trim();
             Logger.Debug("Daws Uri: " + curDawsUri);
-            var dawsUriProd = AppTelemetryConstants.EncryptedDawsUriProd.Trim();
-            var dawsUriTest = AppTelemetryConstants.EncryptedDawsUriTest.Trim();
-            var dawsUriDev = AppTelemetryConstants.EncryptedDawsUriDev.Trim();
+            var dawsUriProd = AppTelemetryConstants.DawsUriProd.Trim();
+            var dawsUriTest = AppTelemetryConstants.DawsUriTest.Trim();
+            var dawsUriDev = AppTelemetryConstants.DawsUriDev.Trim();
             if (dawsUriProd.Equals(curDawsUri, StringComparison.OrdinalIgnoreCase))
             {
                 Logger.Debug("DAWS: Production");
