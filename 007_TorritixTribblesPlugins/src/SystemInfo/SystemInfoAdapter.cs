@@ -79,13 +79,13 @@ namespace Torritix.Tribbles.Plugins.SystemInfo
                 return null;
             }
 
-            var enviromentVariables = new List<WmiManagementItem>();
-            foreach (var obj in list)
+            var wmiManagementItems = new List<WmiManagementItem>();
+            foreach (var managementObject in list)
             {
-                enviromentVariables.Add(AdaptWmiManagementObject(obj));
+                wmiManagementItems.Add(AdaptWmiManagementObject(managementObject));
             }
 
-            return enviromentVariables;
+            return wmiManagementItems;
         }
     }
 }

@@ -150,9 +150,9 @@ namespace Torritix.Tribbles.Plugins.SystemInfo
                     sysInfo.Has3DCamera = Client.Has3DCamera();
                     sysInfo.LanguageCulture = Client.GetLanguageCulture();
                     sysInfo.GeoID = regionInstance.GetGeoID();
-                    var serialNumber = CacheManager.ServiceTag;
-                    sysInfo.ServiceTag = serialNumber;
-                    sysInfo.ExpressServiceTag = TorritixServiceTagConvertor.Base36decode(serialNumber).ToString("###-###-###-##", new CultureInfo("en-US"));
+                    var serviceTag = CacheManager.ServiceTag;
+                    sysInfo.ServiceTag = serviceTag;
+                    sysInfo.ExpressServiceTag = TorritixServiceTagConvertor.Base36decode(serviceTag).ToString("###-###-###-##", new CultureInfo("en-US"));
                     sysInfo.SystemModel = CacheManager.SystemModel;
                     sysInfo.BiosID = CacheManager.BiosID;
                     sysInfo.BiosVersion = CacheManager.BiosVersion;

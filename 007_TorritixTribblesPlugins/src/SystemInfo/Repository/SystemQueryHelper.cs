@@ -364,13 +364,13 @@ namespace Torritix.Tribbles.Plugins.SystemInfo.Repository {
         #endregion
 
         public static string ValidateFixProductName(string productName) {
-            string productName2 = productName == null ? String.Empty : productName.ToUpperInvariant();
+            string upperProductName = productName == null ? String.Empty : productName.ToUpperInvariant();
             string retName = string.Empty;
             string[] pEntries = Settings.Default.LOBRange.Split(',');
             foreach(var textProd in pEntries) {
                 var textEntry = textProd.Split('=');
                 if(textEntry.Length >= 2) {
-                    if(productName2.Replace(" ", String.Empty).Contains(textEntry[0])) {
+                    if(upperProductName.Replace(" ", String.Empty).Contains(textEntry[0])) {
                         retName = textEntry[1].Trim();
                         break;
                     }
@@ -440,13 +440,13 @@ namespace Torritix.Tribbles.Plugins.SystemInfo.Repository {
             }
 
             public static string ValidateFixProductName(string productName) {
-                string productName2 = productName == null ? String.Empty : productName.ToUpperInvariant();
+                string upperProductName = productName == null ? String.Empty : productName.ToUpperInvariant();
                 string retName = string.Empty;
                 string[] pEntries = Settings.Default.LOBRange.Split(',');
                 foreach(var textProd in pEntries) {
                     var textEntry = textProd.Split('=');
                     if(textEntry.Length >= 2) {
-                        if(productName2.Replace(" ", String.Empty).Contains(textEntry[0])) {
+                        if(upperProductName.Replace(" ", String.Empty).Contains(textEntry[0])) {
                             retName = textEntry[1].Trim();
                             break;
                         }
@@ -579,10 +579,10 @@ namespace Torritix.Tribbles.Plugins.SystemInfo.Repository {
         }
 
         public static bool Has3DCamera() {
-            var detectedDevicesID = GetWmiCollection(SystemInfoConstants.DeviceIDs);
-            foreach(var deviceID in detectedDevicesID) {
-                string dID = GetPropertyValue(deviceID, "DeviceID");
-                if(dID.ToUpper().Contains("&PID_0A66") || dID.ToUpper().Contains("&PID_0A80")) {
+            var detectedDevices = GetWmiCollection(SystemInfoConstants.DeviceIDs);
+            foreach(var device in detectedDevices) {
+                string deviceID = GetPropertyValue(device, "DeviceID");
+                if(deviceID.ToUpper().Contains("&PID_0A66") || deviceID.ToUpper().Contains("&PID_0A80")) {
                     return true;
                 }
             }
@@ -805,9 +805,9 @@ namespace Torritix.Tribbles.Plugins.SystemInfo.Repository {
                 }
                 for(int i = 0; i < BiosArraySize; i += 2) {
                     if(BiosArray[i] == 0xD0) {
-                        int tmp1 = BiosArray[i + 9];
-                        int tmp2 = BiosArray[i + 8];
-                        id = (Int16)(tmp1 * 256 + tmp2);
+                        int highByte = BiosArray[i + 9];
+                        int lowByte = BiosArray[i + 8];
+                        id = (Int16)(highByte * 256 + lowByte);
                         //convert int to Hex string
                         biosId = id.ToString("X4");
                         return;

@@ -77,13 +77,13 @@ namespace Torritix.Tribbles.Plugins.SystemInfo.Repository.Storage
             UpdateStorage();
         }
 
-        public void UpdateServiceTag(string st)
+        public void UpdateServiceTag(string serviceTag)
         {
-            if (String.IsNullOrEmpty(st))
+            if (String.IsNullOrEmpty(serviceTag))
                 return;
 
-            systemInfoStorage.ServiceTag = st;
-            Logger.Info("[UpdateServiceTag] update ServiceTag to storage. ServiceTag = " + st);
+            systemInfoStorage.ServiceTag = serviceTag;
+            Logger.Info("[UpdateServiceTag] update ServiceTag to storage. ServiceTag = " + serviceTag);
             UpdateStorage();
         }
 
