@@ -59,7 +59,6 @@ namespace Torritix.Tribbles.Plugins.SystemInfo
 
             if (Geo != null)
             {
-                geoID = 0;
                 Common.Impersonator.RunImpersonated(() => geoID = Geo.GetGeoID());
                 
                 if (geoID == 0)

@@ -321,9 +321,7 @@ namespace Torritix.Tribbles.Plugins.SystemInfo.Repository {
                         if(DateTime.TryParse(installDate, out resultDate)) {
                             softwareItem.InstallDate = resultDate;
                         }
-                        string resultString = GetPropertyValue(item, SystemInfoConstants.LastTimeUsed);
-                        
-                        softwareItem.LastTimeUsed = resultString;
+                        softwareItem.LastTimeUsed = GetPropertyValue(item, SystemInfoConstants.LastTimeUsed);
                         softwareItem.VendorName = GetPropertyValue(item, SystemInfoConstants.VendorName);
                         softwareItem.Version = GetPropertyValue(item, SystemInfoConstants.SoftwareVersion);
                         softwareItemList.Add(softwareItem);
@@ -719,11 +717,11 @@ namespace Torritix.Tribbles.Plugins.SystemInfo.Repository {
                         return;
                     }
                     oobeDateTime = new DateTime(
-                        dateValue[(0)] + dateValue[(1)] * 256,
-                        (int)dateValue[2],
-                        (int)dateValue[6],
-                        (int)dateValue[8],
-                        (int)dateValue[10],
+                        dateValue[0] + dateValue[1] * 256,
+                        dateValue[2],
+                        dateValue[6],
+                        dateValue[8],
+                        dateValue[10],
                         0);/*last paramater is seconds, but not MSEC*/
                     Logger.Debug("OOBE complete date equals: " + oobeDateTime);
                 });
