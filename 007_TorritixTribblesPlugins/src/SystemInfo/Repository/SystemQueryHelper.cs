@@ -620,19 +620,19 @@ namespace Torritix.Tribbles.Plugins.SystemInfo.Repository {
 
         private static void IniDiskManufacturerMap() {
             diskMenufactureMap = new Dictionary<string, string>();
-            diskMenufactureMap.Add("ST", "Seagate");
-            diskMenufactureMap.Add("H", "HITACHI");
-            diskMenufactureMap.Add("DIAMONDMAX", "Maxtor");
-            diskMenufactureMap.Add("FIREBALL", "Maxtor");
-            diskMenufactureMap.Add("WD", "Western Digital");
-            diskMenufactureMap.Add("SP", "Samsung");
-            diskMenufactureMap.Add("SV", "Samsung");
+            diskMenufactureMap.Add("ST", CommonConstants.Seagate);
+            diskMenufactureMap.Add("H", CommonConstants.Hitachi);
+            diskMenufactureMap.Add("DIAMONDMAX", CommonConstants.Maxtor);
+            diskMenufactureMap.Add("FIREBALL", CommonConstants.Maxtor);
+            diskMenufactureMap.Add("WD", CommonConstants.WesternDigital);
+            diskMenufactureMap.Add("SP", CommonConstants.Samsung);
+            diskMenufactureMap.Add("SV", CommonConstants.Samsung);
         }
 
         public static string GetPropertyValue(string wmiClass, string property) {
             string value = null;
             Tryblock.Run(() => {
-                List<WmiManagementItem> collection = GetWmiCollection(StringUtil.Format("SELECT {0} FROM {1}", property, wmiClass));
+                List<WmiManagementItem> collection = GetWmiCollection(StringUtil.Format(CommonConstants.SelectFrom, property, wmiClass));
                 if(collection != null && collection.Count > 0) {
                     var item = collection[0];
                     value = GetPropertyValue(item, property);
@@ -644,7 +644,7 @@ namespace Torritix.Tribbles.Plugins.SystemInfo.Repository {
         private static string GetPropertyValue(string wmiClass, string property, string wmiNamespace) {
             string value = null;
             Tryblock.Run(() => {
-                List<WmiManagementItem> collection = GetWmiCollection(StringUtil.Format("SELECT {0} FROM {1}", property, wmiClass), wmiNamespace);
+                List<WmiManagementItem> collection = GetWmiCollection(StringUtil.Format(CommonConstants.SelectFrom, property, wmiClass), wmiNamespace);
                 if(collection != null && collection.Count > 0) {
                     var item = collection[0];
                     value = GetPropertyValue(item, property);
@@ -666,7 +666,7 @@ namespace Torritix.Tribbles.Plugins.SystemInfo.Repository {
         }
 
         private static string RetrieveDiskManufacture(string diskModel) {
-            string retVal = "Unknown";
+            string retVal = CommonConstants.UnknownValue;
             if(!string.IsNullOrEmpty(diskModel)) {
                 diskModel = diskModel.Trim();
                 var key = diskMenufactureMap.Keys.FirstOrDefault(s => diskModel.ToUpperInvariant().StartsWith(s, StringComparison.Ordinal));
