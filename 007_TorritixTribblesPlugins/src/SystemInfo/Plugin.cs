@@ -12,7 +12,7 @@ namespace Torritix.Tribbles.Plugins.SystemInfo
     /// <summary>
     /// The main plugin for System Information
     /// </summary>
-    [PluginInfoAttribute(Name = SystemInfoConstants.PluginName, Version = "2.1.0", Id = SystemInfoConstants.PluginId, Description = SystemInfoConstants.PluginDescription)]
+    [PluginInfoAttribute(Name = SystemInfoConstants.PluginName, Version = SharedAssemblyInfo.PluginVersion, Id = SystemInfoConstants.PluginId, Description = SystemInfoConstants.PluginDescription)]
     internal class Plugin : LANLARELBasePlugin
     {
         /// <summary>
@@ -66,7 +66,7 @@ namespace Torritix.Tribbles.Plugins.SystemInfo
         /// </summary>
         public override string FullVersion
         {
-            get { return "2.1.0.0"; }
+            get { return SharedAssemblyInfo.AssemblyFileVersion; }
         }
         #endregion
 
