@@ -93,10 +93,10 @@ namespace Torritix.Tribbles.Plugins.Warranty.Capabilities
             {
                 using (var fileStream = new StreamReader(File.OpenRead(registerInfoFilePath)))
                 {
-                    var address = await fileStream.ReadToEndAsync();
-                    if (!string.IsNullOrWhiteSpace(address))
+                    var fileContent = await fileStream.ReadToEndAsync();
+                    if (!string.IsNullOrWhiteSpace(fileContent))
                     {
-                        return address.Contains("<resource key=\"regstatus\">complete</resource>");
+                        return fileContent.Contains("<resource key=\"regstatus\">complete</resource>");
                     }
                 }
             }

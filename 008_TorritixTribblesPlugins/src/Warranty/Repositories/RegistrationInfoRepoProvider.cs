@@ -48,16 +48,16 @@ namespace Torritix.Tribbles.Plugins.Warranty.Repositories
 
             string fileRelativePath = @"" + @"AppData\" + @"Local\" + @"Aviata\" + @"PowerRegister\" + @"Torritix\" + @"DEL1.aus";
 
-            string configFilePath = Path.Combine(winFolder, fileRelativePath.Replace('\\', Path.DirectorySeparatorChar));
+            string registerInfoFilePath = Path.Combine(winFolder, fileRelativePath.Replace('\\', Path.DirectorySeparatorChar));
 
-            if (File.Exists(configFilePath))
+            if (File.Exists(registerInfoFilePath))
             {
-                using (StreamReader fileStream = new StreamReader(File.OpenRead(configFilePath)))
+                using (StreamReader fileStream = new StreamReader(File.OpenRead(registerInfoFilePath)))
                 {
-                    var readConnect = await fileStream.ReadToEndAsync();
-                    if (!string.IsNullOrWhiteSpace(readConnect))
+                    var fileContent = await fileStream.ReadToEndAsync();
+                    if (!string.IsNullOrWhiteSpace(fileContent))
                     {
-                        return readConnect.Contains("<resource key=\"regstatus\">complete</resource>");
+                        return fileContent.Contains("<resource key=\"regstatus\">complete</resource>");
                     }
                 }
             }

@@ -75,13 +75,13 @@ namespace Torritix.Tribbles.Plugins.Warranty.Repositories
                                 // Json null values don't deserialize properly, so they are replaced with empty strings
                                 responseText = Regex.Replace(responseText, @":\s*null\b", ":\"\"");
 
-                                JToken temp = JToken.Parse(responseText);
-                                if (temp is JArray)
+                                JToken entitlementData = JToken.Parse(responseText);
+                                if (entitlementData is JArray)
                                 {
-                                    List<WarrantyInfo> tempList = JsonConvert.DeserializeObject<List<WarrantyInfo>>(responseText);
-                                    warranties.AddRange(tempList);
+                                    List<WarrantyInfo> warrantyList = JsonConvert.DeserializeObject<List<WarrantyInfo>>(responseText);
+                                    warranties.AddRange(warrantyList);
                                 }
-                                else if (temp is JObject)
+                                else if (entitlementData is JObject)
                                 {
                                     WarrantyInfo warranty = JsonConvert.DeserializeObject<WarrantyInfo>(responseText);
                                     warranties.Add(warranty);

@@ -54,8 +54,8 @@ namespace Torritix.Tribbles.Plugins.Warranty.Repositories
             {
                 try
                 {
-                    string crlfSql = "\r\n";
-                    var rows = tableContent.Split(new string[] { crlfSql }, StringSplitOptions.RemoveEmptyEntries);
+                    string lineBreak = "\r\n";
+                    var rows = tableContent.Split(new string[] { lineBreak }, StringSplitOptions.RemoveEmptyEntries);
                     for (int i = 1; i < rows.Length; i++)
                     {
                         var item = rows[i];
