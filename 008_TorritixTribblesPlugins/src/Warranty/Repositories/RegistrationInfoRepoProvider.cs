@@ -43,10 +43,10 @@ namespace Torritix.Tribbles.Plugins.Warranty.Repositories
 
             string winFolder = Environment.GetFolderPath(Environment.SpecialFolder.Windows);
 
-            winFolder = winFolder.Replace(@"WINDOWS", @"Users\" + userName + @"");
-            winFolder = winFolder.Replace(@"Windows", @"Users\" + userName + @"");
+            winFolder = winFolder.Replace(@"WINDOWS", @"Users\" + userName);
+            winFolder = winFolder.Replace(@"Windows", @"Users\" + userName);
 
-            string fileRelativePath = @"" + @"AppData\" + @"Local\" + @"Aviata\" + @"PowerRegister\" + @"Torritix\" + @"DEL1.aus";
+            string fileRelativePath = @"AppData\" + @"Local\" + @"Aviata\" + @"PowerRegister\" + @"Torritix\" + @"DEL1.aus";
 
             string registerInfoFilePath = Path.Combine(winFolder, fileRelativePath.Replace('\\', Path.DirectorySeparatorChar));
 

@@ -195,8 +195,7 @@ namespace Torritix.Tribbles.Plugins.Warranty.Repositories
 
             foreach (WarrantyInfo warranty in warranties)
             {
-                string serDes = serviceDesLocalizer.ContainsServiceLevelCode(warranty.ServiceLevelCode) ? serviceDesLocalizer.ObtainTranslatedServiceDescription(warranty.ServiceLevelCode) : warranty.ServiceLevelDescription;
-                warranty.ServiceLevelDescription = serDes;
+                warranty.ServiceLevelDescription = serviceDesLocalizer.ContainsServiceLevelCode(warranty.ServiceLevelCode) ? serviceDesLocalizer.ObtainTranslatedServiceDescription(warranty.ServiceLevelCode) : warranty.ServiceLevelDescription;
             }
         }
     }
